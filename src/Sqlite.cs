@@ -191,13 +191,14 @@ namespace WelneRix
         /// The returned rows stay readable after the connection closes, because the adapter fills
         /// the DataSet fully before that.
         /// </summary>
-        public static DataRowCollection FindAllBySql(string sql)
+        public static DataRowCollection FindAllBySql(string sql, params SQLiteParameter[] parameters)
         {
             lock (db)
             {
                 db.Open();
                 DataSet ds = new DataSet();
                 SQLiteDataAdapter sda = new SQLiteDataAdapter(sql, db);
+                sda.SelectCommand.Parameters.AddRange(parameters);
                 sda.Fill(ds, "FenveRel_Table");
                 db.Close();
                 return ds.Tables["FenveRel_Table"].Rows;

@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace WelneRix
+{
+    public class AboutForm : Form
+    {
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Windows.Forms;
+
+namespace WelneRix
+{
+    static class Program
+    {
+        [STAThread]
+        static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            models.Client.SetDevideoInfo();
+            Application.Run(new MainForm());
+        }
+    }
+}

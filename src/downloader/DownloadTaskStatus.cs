@@ -1,0 +1,11 @@
+namespace WelneRix.downloader
+{
+    public enum DownloadTaskStatus
+    {
+        Downloading,
+        Stopped,
+        Completed,
+        Failed,
+        Clearing
+    }
+}
