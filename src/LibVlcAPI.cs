@@ -75,6 +75,12 @@ namespace WelneRix
         public static extern void libvlc_media_player_set_xwindow(IntPtr player, uint window);
 
         [DllImport(LibVlc, CallingConvention = CallingConvention.Cdecl)]
+        public static extern void libvlc_video_set_mouse_input(IntPtr player, uint on);
+
+        [DllImport(LibVlc, CallingConvention = CallingConvention.Cdecl)]
+        public static extern void libvlc_video_set_key_input(IntPtr player, uint on);
+
+        [DllImport(LibVlc, CallingConvention = CallingConvention.Cdecl)]
         public static extern IntPtr libvlc_media_player_event_manager(IntPtr player);
 
         [DllImport(LibVlc, CallingConvention = CallingConvention.Cdecl)]

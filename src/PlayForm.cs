@@ -481,7 +481,9 @@ namespace WelneRix
             // executable's folder.
             String pluginPath = System.Environment.CurrentDirectory + @"\plugins\";
             vlc_player_ = new VlcPlayer(pluginPath);
-            IntPtr hwnd = viewPanel.Handle;
+            // X11 windows are opaque, so off Windows the video is drawn into the see-through
+            // click panel that lies over viewPanel.
+            IntPtr hwnd = (Environment.OSVersion.Platform == PlatformID.Win32NT ? (Control)viewPanel : transParentPanel).Handle;
             vlc_player_.SetRenderWindow((int)hwnd);
 
             this.event_manager = LibVlcAPI.libvlc_media_player_event_manager(vlc_player_.libvlc_media_player_);

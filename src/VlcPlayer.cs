@@ -32,6 +32,9 @@ namespace WelneRix
             }
             libvlc_instance_ = LibVlcAPI.libvlc_new(args.Count, args.ToArray());
             libvlc_media_player_ = LibVlcAPI.libvlc_media_player_new(libvlc_instance_);
+            // Clicks and keys on the picture go to the window, not to libVLC.
+            LibVlcAPI.libvlc_video_set_mouse_input(libvlc_media_player_, 0);
+            LibVlcAPI.libvlc_video_set_key_input(libvlc_media_player_, 0);
         }
 
         /// <summary>
