@@ -150,10 +150,10 @@ namespace WelneRix
             {
                 foreach (string dir in directories)
                 {
-                    // The child's own name, including its leading backslash, is taken from the
-                    // last "\" in the path and appended to the destination. Subfolders are copied
-                    // before the files at this level.
-                    CopyFiles(dir, varToDirectory + dir.Substring(dir.LastIndexOf("\\")));
+                    // The child's own name, including its leading separator, is taken from the
+                    // last "\" or "/" in the path and appended to the destination. Subfolders are
+                    // copied before the files at this level.
+                    CopyFiles(dir, varToDirectory + dir.Substring(dir.LastIndexOfAny(new[] { '\\', '/' })));
                 }
             }
             string[] files = Directory.GetFiles(varFromDirectory);
@@ -163,7 +163,7 @@ namespace WelneRix
                 {
                     // The destination must not end in a backslash, because the substring already
                     // starts with one.
-                    string destfile = varToDirectory + file.Substring(file.LastIndexOf("\\"));
+                    string destfile = varToDirectory + file.Substring(file.LastIndexOfAny(new[] { '\\', '/' }));
                     // The destination was just recreated empty, so this only matters if the same
                     // name appears twice.
                     if (File.Exists(destfile))

@@ -2,7 +2,7 @@
 // API, video files, statistics, feedback). It holds no answers of its own: it serves the folder it
 // is given, as FOLDER/HOST/PATH?QUERY if that file exists, else FOLDER/HOST/PATH, else 404. It is
 // reached as an HTTP proxy (http_proxy=http://127.0.0.1:PORT) and also answers plain requests by
-// their Host header. Each request line and each POST body is written to its log.
+// their Host header. Each request line (with its Range header) and each POST body is written to its log.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -80,7 +80,9 @@ namespace HostStandIn
                         if (colon > 0)
                             headers[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Trim();
                     }
-                    log.WriteLine(requestLine);
+                    string range;
+                    headers.TryGetValue("Range", out range);
+                    log.WriteLine(range == null ? requestLine : requestLine + " Range: " + range);
                     string[] parts = requestLine.Split(' ');
                     string method = parts[0];
                     string length;
@@ -102,8 +104,6 @@ namespace HostStandIn
                         headers.TryGetValue("Host", out host);
                         host = (host ?? "").Split(':')[0];
                     }
-                    string range;
-                    headers.TryGetValue("Range", out range);
                     Respond(stream, method, FindFile(host, target), range);
                 }
                 catch (Exception e)

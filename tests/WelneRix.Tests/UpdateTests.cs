@@ -1,0 +1,119 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
+using WelneRix.elleria;
+using WelneRix.models;
+using Xunit;
+
+namespace WelneRix.Tests
+{
+    /// <summary>
+    /// The jobs that run at start: the menu, the client update, the web-file update and the ad
+    /// configuration.
+    /// </summary>
+    public class UpdateTests : Fixture
+    {
+        private const string MenuUrl = "http://menu.example/api/mac/menu.json";
+
+        private static string[] MenuTitles(MainForm form)
+        {
+            Control panel = form.Controls.Find("channelPanel", true).Single();
+            return panel.Controls.Cast<Control>().Select(c => c.Text).ToArray();
+        }
+
+        [Fact]
+        public void TheServedMenuIsSavedAndShownOnTheNextStartAndABrokenOneFallsBackToTheBuiltIn()
+        {
+            string menu = "{\"status\":\"success\",\"data\":[{\"title\":\"新闻\",\"type\":\"menu\",\"url\":\"#channel/news\"}]}";
+            Serve(MenuUrl, menu);
+            MainForm first = new MainForm();
+            first.Show();
+            Assert.Contains("电影", MenuTitles(first));
+            Assert.True(WaitFor(() => Config.GetValue("main_form_menu_key") == menu));
+
+            MainForm second = new MainForm();
+            second.Show();
+            Assert.Equal(new[] { "新闻" }, MenuTitles(second));
+            int x = 0, y = 0, w = 0, h = 0;
+            Assert.True(second.OnBeforePopup(null, "javascript:void(0)", ref x, ref y, ref w, ref h));
+
+            Config.SetValue("main_form_menu_key", "{broken");
+            MainForm third = new MainForm();
+            Assert.Contains("电视剧", MenuTitles(third));
+            Assert.StartsWith("{\"status\":\"success\"", Config.GetValue("main_form_menu_key"));
+        }
+
+        [Theory]
+        [InlineData("1.0.0.10", true)]
+        [InlineData("1.0.0.9", false)]
+        [InlineData("0.9", false)]
+        public void AClientUpdateIsOfferedOnlyForAHigherVersionAndItsFileDownloads(string version, bool offered)
+        {
+            Client.Client_Version = "1.0.0.9";
+            Serve("http://updates.example/WelneRixSetup.exe", new byte[300000]);
+            Serve("http://config.example/api/configurations/yingshi_windows_version.json",
+                "{\"version\":\"" + version + "\",\"whatisnew\":\"new\",\"downurl\":\"http://updates.example/WelneRixSetup.exe\"}");
+            JObject offer = null;
+            new ClientUpgrade().CheckVersion(info => offer = info);
+            Thread.Sleep(1500);
+            Assert.Equal(offered, WaitFor(() => offer != null, 3000));
+            if (!offered)
+                return;
+
+            HttpDownload download = new HttpDownload();
+            string path = Path.Combine(Root, "setup.exe");
+            download.DownloadAsync(Convert.ToString(offer["downurl"]), path);
+            Assert.True(WaitFor(() => download.totalDownloadedByte == 300000));
+            Assert.Equal(300000, download.fileSize);
+        }
+
+        [Fact]
+        public void WebFilesAreUpdatedVersionByVersionAndAMissingDiffOrAnEscapingEntryKeepsTheOldOnes()
+        {
+            string src = Path.Combine(Util.ApplicationDataPath, "src");
+            new Upgrade().copyFilesToApplicationData();
+            Assert.Equal("37", Config.GetValue("web_version"));
+
+            Serve("http://updates.example/mac-releases/version.txt", "38");
+            Serve("http://updates.example/mac-releases/38/diff.txt", "/index.html\n/js/app.js\n");
+            Serve("http://updates.example/mac-releases/38/src/index.html", "<html>38</html>");
+            Serve("http://updates.example/mac-releases/38/src/js/app.js", "var v = 38;");
+            Directory.CreateDirectory(src + "/js");
+            bool completed = false;
+            new Upgrade().doCheckVersion(() => completed = true);
+            Assert.True(WaitFor(() => completed));
+            Assert.Equal("<html>38</html>", File.ReadAllText(src + "/index.html"));
+            Assert.Equal("var v = 38;", File.ReadAllText(src + "/js/app.js"));
+            Assert.Equal("38", Config.GetValue("web_version"));
+
+            Serve("http://updates.example/mac-releases/version.txt", "39");
+            Serve("http://updates.example/mac-releases/39/diff.txt", "/../escaped.html\n");
+            Serve("http://updates.example/mac-releases/39/src/../escaped.html", "no");
+            new Upgrade().doCheckVersion(() => { });
+            Serve("http://updates.example/mac-releases/version.txt", "40");
+            new Upgrade().doCheckVersion(() => { });
+            Thread.Sleep(2000);
+            Assert.Equal("38", Config.GetValue("web_version"));
+            Assert.False(File.Exists(Path.Combine(Util.ApplicationDataPath, "escaped.html")));
+            Assert.Equal("<html>38</html>", File.ReadAllText(src + "/index.html"));
+        }
+
+        [Fact]
+        public void TheAdConfigurationIsSavedAndAMalformedOneKeepsTheSavedOne()
+        {
+            string configuration = "{\"vendors\":{\"interstitial\":[{\"vendor\":\"pixelmedia-pre\",\"weight\":1,\"key\":\"5,false,http://ads.example/vast\"}]}}";
+            Serve("http://ads.example/api/sites", configuration);
+            new ADCommon().loadSiteConfiguration();
+            Assert.True(WaitFor(() => Config.GetValue("ad_configuration_key") == configuration));
+            Assert.Contains("\"key\":\"YOUR_API_KEY\"", HostLog);
+
+            Serve("http://ads.example/api/sites", "{malformed");
+            new ADCommon().loadSiteConfiguration();
+            Thread.Sleep(1500);
+            Assert.Equal(configuration, Config.GetValue("ad_configuration_key"));
+        }
+    }
+}
