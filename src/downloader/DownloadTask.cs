@@ -109,6 +109,7 @@ namespace WelneRix.downloader
 
         private Thread thread;
 
+        [JsonProperty]
         private string _saveFolderName;
 
         /// <summary>
