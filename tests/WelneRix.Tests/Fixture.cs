@@ -35,6 +35,7 @@ namespace WelneRix.Tests
                 host = new HostServer(HostFolder, hostLog);
                 host.Start(0);
                 WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", host.Port);
+                Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + host.Port);
             }
             foreach (string dir in Directory.Exists(HostFolder) ? Directory.GetDirectories(HostFolder) : new string[0])
             {
@@ -47,6 +48,14 @@ namespace WelneRix.Tests
             SetStatic(typeof(elleria.ADCommon), "configuration", null);
             SetStatic(typeof(downloader.DownloadTaskManager), "_sharedManager", null);
             Sqlite.init();
+        }
+
+        /// <summary>
+        /// As under Application.Run: what is posted to the UI thread runs while WaitFor pumps.
+        /// </summary>
+        protected static void UseUiThreadContext()
+        {
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
         }
 
         public void Dispose()
