@@ -109,7 +109,8 @@ namespace WelneRix.Tests
         }
 
         /// <summary>
-        /// Closes every message box as it opens and keeps its text.
+        /// Closes every message box as it opens and keeps its text (Mono's message box keeps it in
+        /// a field of its own).
         /// </summary>
         protected static StringBuilder CloseMessageBoxes()
         {
@@ -121,9 +122,8 @@ namespace WelneRix.Tests
                 {
                     if (form.GetType().Name.Contains("MessageBox"))
                     {
-                        foreach (Control control in form.Controls)
-                            texts.Append(control.Text).Append('\n');
-                        texts.Append(form.Text).Append('\n');
+                        foreach (FieldInfo field in form.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(string)))
+                            texts.Append(field.GetValue(form)).Append('\n');
                         form.Close();
                     }
                 }
