@@ -1127,8 +1127,9 @@ namespace WelneRix
                 adTrack.trackEvent(4, null);
                 this.adPixel.doStartTrackingAsync();
                 this.PostAdRequestData(ADCommon.INTERSTITIAL_TRACKING_EVENT_URL + "show");
-                if (this.adTimeLeftLabel.InvokeRequired) {
-                    this.adTimeLeftLabel.Invoke(new MethodInvoker(delegate {
+                // Asked of the form: the hidden label may have no window of its own yet.
+                if (this.InvokeRequired) {
+                    this.Invoke(new MethodInvoker(delegate {
                         this.adTimeLeftLabel.Visible = true;
                         this.adTimeLeftLabel.Text = Convert.ToString(this.video_duration);
                     }));

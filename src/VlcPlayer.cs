@@ -57,8 +57,16 @@ namespace WelneRix
             Play(LibVlcAPI.libvlc_media_new_location(libvlc_instance_, Utf8(url)));
         }
 
+        /// <summary>
+        /// Off Windows the backslashes of the program's paths become slashes, since libVLC does
+        /// not see Mono's path mapping.
+        /// </summary>
         public void PlayFile(string path)
         {
+            if (Path.DirectorySeparatorChar == '/')
+            {
+                path = path.Replace('\\', '/');
+            }
             Play(LibVlcAPI.libvlc_media_new_path(libvlc_instance_, Utf8(path)));
         }
 
