@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Drawing;
 using System.ComponentModel;
 using System.Drawing.Drawing2D;
@@ -14,6 +15,7 @@ namespace WelneRix
         private int _borderWidth = 1;
         private DashStyle _borderStyle = DashStyle.Solid;
         private int _opacity = 125;
+        private readonly HashSet<Control> controlsBelow = new HashSet<Control>();
         private System.ComponentModel.IContainer components;
 
 
@@ -111,6 +113,7 @@ namespace WelneRix
         /// <param name="e"></param>
         protected override void OnPaint(PaintEventArgs e)
         {
+            PaintControlsBelow(this, e.Graphics, controlsBelow);
             if (_opacity > 0)
             {
                 SolidBrush br = new SolidBrush(Color.FromArgb(_opacity, BackColor));
@@ -132,6 +135,41 @@ namespace WelneRix
                 e.Graphics.SmoothingMode = SmoothingMode.HighQuality;
                 e.Graphics.DrawImage(BackgroundImage, new Rectangle(0, 0, Width, Height),
                     0, 0, BackgroundImage.Width, BackgroundImage.Height, GraphicsUnit.Pixel);
+            }
+        }
+
+        /// <summary>
+        /// What lies under the control changed, so off Windows it is drawn again.
+        /// </summary>
+        protected override void OnParentBackColorChanged(System.EventArgs e)
+        {
+            base.OnParentBackColorChanged(e);
+            Invalidate();
+        }
+
+        /// <summary>
+        /// X11 windows are opaque, so off Windows the visible controls that lie under the control
+        /// are drawn into it first, as Windows shows them through a transparent window; when one of
+        /// them is drawn again, so is the control.
+        /// </summary>
+        internal static void PaintControlsBelow(Control control, Graphics graphics, HashSet<Control> drawn)
+        {
+            Control parent = control.Parent;
+            if (System.Environment.OSVersion.Platform == System.PlatformID.Win32NT || parent == null)
+                return;
+            graphics.Clear(parent.BackColor);
+            for (int i = parent.Controls.Count - 1; i > parent.Controls.GetChildIndex(control); i--)
+            {
+                Control below = parent.Controls[i];
+                if (!below.Visible || below.Width <= 0 || below.Height <= 0 || !below.Bounds.IntersectsWith(control.Bounds))
+                    continue;
+                if (drawn.Add(below))
+                    below.Invalidated += (sender, e) => control.Invalidate();
+                using (Bitmap bitmap = new Bitmap(below.Width, below.Height))
+                {
+                    below.DrawToBitmap(bitmap, new Rectangle(0, 0, below.Width, below.Height));
+                    graphics.DrawImage(bitmap, below.Left - control.Left, below.Top - control.Top);
+                }
             }
         }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Drawing;
 using System.ComponentModel;
 using System.Drawing.Drawing2D;
@@ -14,6 +15,7 @@ namespace WelneRix
         private int _borderWidth = 1;
         private DashStyle _borderStyle = DashStyle.Solid;
         private int _opacity = 125;
+        private readonly HashSet<Control> controlsBelow = new HashSet<Control>();
         private System.ComponentModel.IContainer components;
         public OpacityPictureBox()
         {
@@ -107,6 +109,7 @@ namespace WelneRix
         /// <param name="e"></param>
         protected override void OnPaint(PaintEventArgs e)
         {
+            OpacityPanel.PaintControlsBelow(this, e.Graphics, controlsBelow);
             if (_opacity > 0)
             {
                 SolidBrush br = new SolidBrush(Color.FromArgb(_opacity, BackColor));

@@ -624,7 +624,9 @@ namespace WelneRix
                     return;
                 }
                 // The source menu is built on the UI thread while resolution runs on a worker,
-                // both from the same node list.
+                // both from the same node list. The list reads its nodes lazily and is not safe to
+                // read from two threads at once, so Count reads them all here first.
+                int scriptCount = scriptXmlNodeList.Count;
                 this.syncContextForView.Post(this.GenerateSourcesOnPanel, scriptXmlNodeList);
                 Thread thread = new Thread(new ParameterizedThreadStart(this.ResolveMp4ScriptThreadMethod));
                 thread.IsBackground = true;
