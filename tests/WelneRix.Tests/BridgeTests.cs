@@ -58,7 +58,9 @@ namespace WelneRix.Tests
         {
             Serve("http://api.videoservice.example/api/videos/3.json", "{\"title\":\"短片\",\"image\":\"http://img.example/3.png\",\"episodes_count\":1}");
             Serve("http://api.videoservice.example/api/tvs/mp4script/3",
-                "<mp4s><mp4 type=\"sohu\" name=\"搜狐\" logo=\"l\" web_address=\"http://sohu.example/3\">" +
+                "<mp4s><mp4 type=\"youku\" name=\"优酷\" logo=\"l\" web_address=\"http://youku.example/3\">" +
+                "function definition(hd) return { {url='http://media.example/other.wav', duration=1} } end</mp4>" +
+                "<mp4 type=\"sohu\" name=\"搜狐\" logo=\"l\" web_address=\"http://sohu.example/3\">" +
                 "function definition(hd) return { {url='http://media.example/a.wav', duration=1}, {url='http://media.example/b.wav', duration=1} } end</mp4></mp4s>");
             Serve("http://media.example/a.wav", Wav(1));
             Serve("http://media.example/b.wav", Wav(1));
@@ -69,6 +71,7 @@ namespace WelneRix.Tests
             Assert.True(WaitFor(() => !Find(player, "connectTitle").Visible, 20000), Find(player, "connectTitle").Text);
             Assert.True(WaitFor(() => Find(player, "segmentLabel").Text == "2/2", 20000));
             Assert.Equal("短片-第1集", player.Text);
+            Assert.DoesNotContain("other.wav", HostLog);
 
             player.Close();
             Assert.Null(MainForm.playForm);
