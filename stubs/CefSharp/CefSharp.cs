@@ -28,7 +28,6 @@ namespace CefSharp
 
     public enum NavigationType
     {
-        LinkClicked,
         Other
     }
 

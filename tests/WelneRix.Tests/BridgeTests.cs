@@ -94,31 +94,45 @@ namespace WelneRix.Tests
             Assert.Equal(new[] { 4 }, Send("watchedEpisodes", new { video_id = 2 }).Select(e => (int)e));
         }
 
-        [Fact]
-        public void DownloadStartsATaskThatDownloadsListsStopResumeAndRemoveActOn()
+        private DownloadTask DownloadThroughTheBridge()
         {
             Serve("http://api.videoservice.example/api/movies/mp4script/8",
                 "<mp4s><mp4 type=\"qiyi\" name=\"奇艺\" logo=\"http://img.example/q.png\" web_address=\"w\">" +
                 "function definition(hd) return { {url='http://media.example/m.mp4', duration=10} } end</mp4></mp4s>");
             Serve("http://media.example/m.mp4", new byte[200000]);
-            const string url = "http://api.videoservice.example/api/movies/mp4script/8?type=qiyi";
-
-            Assert.Equal(8, (int)Send("download", new { url = url })["video_id"]);
+            Assert.Equal(8, (int)Send("download", new { url = "http://api.videoservice.example/api/movies/mp4script/8?type=qiyi" })["video_id"]);
             DownloadTask task = DownloadTaskManager.SharedManager().FindTask(8, 0);
             Assert.True(WaitFor(() => task.Status == DownloadTaskStatus.Completed));
+            return task;
+        }
+
+        [Fact]
+        public void DownloadStartsATaskThatDownloadsLists()
+        {
+            DownloadThroughTheBridge();
             JObject listed = (JObject)((JArray)Send("downloads", new { })).Single();
             Assert.Equal("Completed", (string)listed["status"]);
             Assert.Equal("奇艺", (string)listed["name"]);
             Assert.Equal(200000, (long)listed["bytes"]);
             Assert.Equal(1.0, (double)listed["progress"]);
+        }
 
+        [Fact]
+        public void StopAndResumeActOnTheTaskAsked()
+        {
+            DownloadTask task = DownloadThroughTheBridge();
             task.Status = DownloadTaskStatus.Failed;
             Assert.Equal(true, (bool)Send("stopDownload", new { video_id = 8, episode_id = 0 }));
             Assert.Equal(DownloadTaskStatus.Stopped, task.Status);
             Assert.Equal(true, (bool)Send("resumeDownload", new { video_id = 8, episode_id = 0 }));
             Assert.True(WaitFor(() => task.Status == DownloadTaskStatus.Completed));
             Assert.Equal(false, (bool)Send("stopDownload", new { video_id = 9, episode_id = 0 }));
+        }
 
+        [Fact]
+        public void RemoveTakesTheTaskOffTheListAndDeletesItsFolder()
+        {
+            DownloadTask task = DownloadThroughTheBridge();
             string folder = Path.Combine(DownloadTaskManager.SharedManager().DownloadFolderRootPath, task.SaveFolderName);
             Assert.Equal(true, (bool)Send("removeDownload", new { video_id = 8, episode_id = 0 }));
             Assert.Empty((JArray)Send("downloads", new { }));

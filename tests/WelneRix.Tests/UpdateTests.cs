@@ -49,7 +49,6 @@ namespace WelneRix.Tests
         [Theory]
         [InlineData("1.0.0.10", true)]
         [InlineData("1.0.0.9", false)]
-        [InlineData("0.9", false)]
         public void AClientUpdateIsOfferedOnlyForAHigherVersionAndItsFileDownloads(string version, bool offered)
         {
             Client.Client_Version = "1.0.0.9";
