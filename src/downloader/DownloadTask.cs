@@ -301,8 +301,8 @@ namespace WelneRix.downloader
         }
 
         /// <summary>
-        /// Cached on first use, so a type added to the URL later does not change the folder; before
-        /// that, SourceType renders as an empty part.
+        /// Cached on first use and kept in task.ds, so a type added to the URL later does not change
+        /// the folder, also after a reload; before that, SourceType renders as an empty part.
         /// </summary>
         public string SaveFolderName
         {
