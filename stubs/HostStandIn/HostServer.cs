@@ -138,7 +138,12 @@ namespace HostStandIn
                 WriteHead(stream, "404 Not Found", "text/plain", 0, null);
                 return;
             }
-            byte[] data = File.ReadAllBytes(file);
+            byte[] data;
+            // Shared for writing, so the folder's files can be replaced while they are served.
+            using (FileStream input = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+            {
+                data = ReadBytes(input, (int)input.Length);
+            }
             long start = 0, end = data.Length - 1;
             string status = "200 OK";
             string contentRange = null;

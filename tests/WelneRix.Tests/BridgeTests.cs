@@ -65,7 +65,7 @@ namespace WelneRix.Tests
             Serve("http://media.example/a.wav", Wav(1));
             Serve("http://media.example/b.wav", Wav(1));
 
-            Assert.Equal(true, (bool)Send("play", new { video_id = 3, episode_id = 0, offset = 0, type = "tv", source_type = "sohu" }));
+            Assert.True((bool)Send("play", new { video_id = 3, episode_id = 0, offset = 0, type = "tv", source_type = "sohu" }));
             PlayForm player = MainForm.playForm;
             Assert.True(player.Visible);
             Assert.True(WaitFor(() => !Find(player, "connectTitle").Visible, 20000), Find(player, "connectTitle").Text);
@@ -122,11 +122,11 @@ namespace WelneRix.Tests
         {
             DownloadTask task = DownloadThroughTheBridge();
             task.Status = DownloadTaskStatus.Failed;
-            Assert.Equal(true, (bool)Send("stopDownload", new { video_id = 8, episode_id = 0 }));
+            Assert.True((bool)Send("stopDownload", new { video_id = 8, episode_id = 0 }));
             Assert.Equal(DownloadTaskStatus.Stopped, task.Status);
-            Assert.Equal(true, (bool)Send("resumeDownload", new { video_id = 8, episode_id = 0 }));
+            Assert.True((bool)Send("resumeDownload", new { video_id = 8, episode_id = 0 }));
             Assert.True(WaitFor(() => task.Status == DownloadTaskStatus.Completed));
-            Assert.Equal(false, (bool)Send("stopDownload", new { video_id = 9, episode_id = 0 }));
+            Assert.False((bool)Send("stopDownload", new { video_id = 9, episode_id = 0 }));
         }
 
         [Fact]
@@ -134,7 +134,7 @@ namespace WelneRix.Tests
         {
             DownloadTask task = DownloadThroughTheBridge();
             string folder = Path.Combine(DownloadTaskManager.SharedManager().DownloadFolderRootPath, task.SaveFolderName);
-            Assert.Equal(true, (bool)Send("removeDownload", new { video_id = 8, episode_id = 0 }));
+            Assert.True((bool)Send("removeDownload", new { video_id = 8, episode_id = 0 }));
             Assert.Empty((JArray)Send("downloads", new { }));
             Assert.True(WaitFor(() => !Directory.Exists(folder)));
         }

@@ -45,9 +45,12 @@ namespace WelneRix.Tests
             {
                 hostLog.GetStringBuilder().Clear();
             }
+            // The download manager's timers rebuild a cleared manager from the database on their own
+            // threads, so it is rebuilt here, after the database, before any timer can.
+            Sqlite.init();
             SetStatic(typeof(elleria.ADCommon), "configuration", null);
             SetStatic(typeof(downloader.DownloadTaskManager), "_sharedManager", null);
-            Sqlite.init();
+            downloader.DownloadTaskManager.SharedManager();
         }
 
         /// <summary>

@@ -41,7 +41,7 @@ namespace WelneRix.Tests
             Assert.True(WaitFor(() => shown.ToString().Contains("感谢您的反馈")));
             Assert.Contains("POST http://jp.videoapi.example/api/feedbacks HTTP/1.1", HostLog);
             Assert.Contains("\"content\":\"画面卡顿\"", HostLog);
-            Assert.Single(HostLog.Split('\n').Where(line => line.StartsWith("POST http://jp.videoapi.example/api/feedbacks")));
+            Assert.Single(HostLog.Split('\n'), line => line.StartsWith("POST http://jp.videoapi.example/api/feedbacks"));
             Assert.Equal("", content.Text);
         }
     }
