@@ -23,6 +23,7 @@ namespace WelneRix.Tests
         private static HostServer host;
         protected static string HostFolder;
         protected readonly string Root;
+        private System.Windows.Forms.Timer messageBoxTimer;
 
         protected Fixture()
         {
@@ -63,6 +64,8 @@ namespace WelneRix.Tests
 
         public void Dispose()
         {
+            if (messageBoxTimer != null)
+                messageBoxTimer.Dispose();
             foreach (Form form in new FormCollectionCopy().Forms)
             {
                 form.Dispose();
@@ -115,11 +118,11 @@ namespace WelneRix.Tests
         /// Closes every message box as it opens and keeps its text (Mono's message box keeps it in
         /// a field of its own).
         /// </summary>
-        protected static StringBuilder CloseMessageBoxes()
+        protected StringBuilder CloseMessageBoxes()
         {
             StringBuilder texts = new StringBuilder();
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
-            timer.Tick += (sender, e) =>
+            messageBoxTimer = new System.Windows.Forms.Timer { Interval = 50 };
+            messageBoxTimer.Tick += (sender, e) =>
             {
                 foreach (Form form in new FormCollectionCopy().Forms)
                 {
@@ -131,7 +134,7 @@ namespace WelneRix.Tests
                     }
                 }
             };
-            timer.Start();
+            messageBoxTimer.Start();
             return texts;
         }
 
