@@ -66,7 +66,7 @@ namespace WelneRix.Tests
         {
             if (messageBoxTimer != null)
                 messageBoxTimer.Dispose();
-            foreach (Form form in new FormCollectionCopy().Forms)
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
             {
                 form.Dispose();
             }
@@ -124,7 +124,7 @@ namespace WelneRix.Tests
             messageBoxTimer = new System.Windows.Forms.Timer { Interval = 50 };
             messageBoxTimer.Tick += (sender, e) =>
             {
-                foreach (Form form in new FormCollectionCopy().Forms)
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
                 {
                     if (form.GetType().Name.Contains("MessageBox"))
                     {
@@ -160,16 +160,6 @@ namespace WelneRix.Tests
             writer.Write(samples * 2);
             writer.Write(new byte[samples * 2]);
             return stream.ToArray();
-        }
-
-        private class FormCollectionCopy
-        {
-            public readonly Form[] Forms;
-
-            public FormCollectionCopy()
-            {
-                Forms = Application.OpenForms.Cast<Form>().ToArray();
-            }
         }
     }
 }
