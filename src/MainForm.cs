@@ -498,7 +498,7 @@ namespace WelneRix
 				&& (target.Scheme == Uri.UriSchemeHttp || target.Scheme == Uri.UriSchemeHttps))
 			{
 				ProcessStartInfo info = new ProcessStartInfo(target.AbsoluteUri);
-				Process.Start(info);
+				Util.OpenUrl(info.FileName, info);
 			}
 			return true;
 		}

@@ -1612,7 +1612,7 @@ namespace WelneRix
             if (this.is_ad_playing == true) {
                 if (this.adPixel != null) {
                     try {
-                        System.Diagnostics.Process.Start("iexplore.exe", this.adPixel.creative.clickThrough);
+                        Util.OpenUrl(this.adPixel.creative.clickThrough, new System.Diagnostics.ProcessStartInfo("iexplore.exe", this.adPixel.creative.clickThrough));
                         this.adPixel.doClickTrackingAsync();
                         this.PostAdRequestData(ADCommon.INTERSTITIAL_TRACKING_EVENT_URL + "click");
                     } catch (Exception exception) {

@@ -89,7 +89,7 @@ namespace WelneRix
         private void manualUpdateBtn_Click(object sender, EventArgs e)
         {
             ProcessStartInfo psi = new ProcessStartInfo(Convert.ToString(this.upgradeInfo["downurl"]));
-            Process.Start(psi);
+            Util.OpenUrl(psi.FileName, psi);
             this.Dispose();
         }
 

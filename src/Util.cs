@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Text;
 using System.IO;
 using System.Media;
@@ -173,6 +174,16 @@ namespace WelneRix
                     File.Copy(file, destfile);
                 }
             }
+        }
+
+        /// <summary>
+        /// Opens url: on Windows as onWindows says, elsewhere with xdg-open, which hands it to
+        /// $BROWSER or the desktop's browser.
+        /// </summary>
+        public static Process OpenUrl(String url, ProcessStartInfo onWindows)
+        {
+            return Process.Start(Environment.OSVersion.Platform == PlatformID.Win32NT ? onWindows
+                : new ProcessStartInfo("xdg-open", "\"" + url + "\"") { UseShellExecute = false });
         }
 
         /// <summary>

@@ -70,6 +70,19 @@ namespace WelneRix.Tests
         }
 
         [Fact]
+        public void TheManualDownloadLinkOpensTheDownloadAddressInTheBrowser()
+        {
+            string opened = Path.Combine(Root, "opened.txt"), browser = Path.Combine(Root, "browser.sh");
+            File.WriteAllText(browser, "#!/bin/sh\necho \"$1\" >> \"" + opened + "\"\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + browser).WaitForExit();
+            Environment.SetEnvironmentVariable("BROWSER", browser);
+            UpgradeForm form = new UpgradeForm(JObject.Parse("{\"whatisnew\":\"new\",\"downurl\":\"http://updates.example/setup.exe\"}"));
+            form.Show();
+            ((Button)form.Controls.Find("manualUpdateBtn", true).Single()).PerformClick();
+            Assert.True(WaitFor(() => File.Exists(opened) && File.ReadAllText(opened) == "http://updates.example/setup.exe\n"));
+        }
+
+        [Fact]
         public void WebFilesAreUpdatedVersionByVersionAndAMissingDiffOrAnEscapingEntryKeepsTheOldOnes()
         {
             string src = Path.Combine(Util.ApplicationDataPath, "src");
