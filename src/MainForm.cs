@@ -470,6 +470,7 @@ namespace WelneRix
 					fs.Read(data, 0, (int)fs.Length);
 					ms.Write(data, 0, (int)fs.Length);
 					fs.Close();
+					ms.Position = 0;
 					requestResponse.RespondWith(ms, "text/html");
 				}
 			}

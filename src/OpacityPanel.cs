@@ -118,13 +118,14 @@ namespace WelneRix
             {
                 SolidBrush br = new SolidBrush(Color.FromArgb(_opacity, BackColor));
                 e.Graphics.FillRectangle(br, ClientRectangle);
+                br.Dispose();
             }
 
             if (_borderWidth > 0)
             {
                 Pen pen = new Pen(_borderColor, _borderWidth);
                 pen.DashStyle = _borderStyle;
-                e.Graphics.DrawRectangle(pen, e.ClipRectangle.Left, e.ClipRectangle.Top,
+                e.Graphics.DrawRectangle(pen, 0, 0,
                     Width - 1, Height - 1);
                 pen.Dispose();
 

@@ -594,7 +594,7 @@ namespace WelneRix
                 if (this.video.episodes_count == 0) {
                     return;
                 }
-                if (this.episodesList.Items.Count > 0 && this.episodesList.Items.Count != this.video.episodes_count) {
+                if (this.episodesList.Items.Count > 0) {
                     this.episodesList.Items.Clear();
                 }
                 for (int i = 1; i <= this.video.episodes_count; i++) {
@@ -632,7 +632,7 @@ namespace WelneRix
                 thread.IsBackground = true;
                 thread.Start(scriptXmlNodeList);
             } catch (Exception exception) {
-
+                this.connectTitle.Text = "地址解析失败";
             }
         }
 
@@ -717,12 +717,13 @@ namespace WelneRix
                 // The walk needs durations, so it runs only with several segments and a known
                 // first duration. Otherwise the first file plays and is seeked by the whole
                 // offset. Example: durations 300, 300, 300 with offset 450 stop at segment 1
-                // (running sum 600 > 450) and seek 450 - 300 = 150.
+                // (running sum 600 > 450) and seek 450 - 300 = 150; an offset at or past the end
+                // stops at the last segment.
                 if (this.urlSegmentsCount > 1 && task.GetDurationOfSegmentAt(0) > 0) {
                     int tmpDuration = 0;
                     for (int i = 0; i< this.urlSegmentsCount; i++) {
                         tmpDuration += task.GetDurationOfSegmentAt(i);
-                        if (tmpDuration > this.offset) {
+                        if (tmpDuration > this.offset || i == this.urlSegmentsCount - 1) {
                             this.vlc_player_.PlayFile(task.GetSaveFilePathForSegment(i));
                             int seekTime = this.offset - (tmpDuration - task.GetDurationOfSegmentAt(i));
                             if (seekTime < 0) {
@@ -1008,22 +1009,27 @@ namespace WelneRix
 
         /// <summary>
         /// Reuses the script document already fetched and runs only the first node of the current
-        /// type. With no match nothing is posted and the loading state stays.
+        /// type. With no match nothing is posted and the loading state stays; an error shows the
+        /// failure.
         /// </summary>
         private void ResolveCurrentMp4ScriptThreadMethod() {
-            XmlNodeList xmlNodeList = this.mp4ScriptXmlDocument.SelectNodes("//mp4");
-            foreach (XmlNode itemNode in xmlNodeList)
-            {
-                if (this.currentPlayingSourceType == itemNode.Attributes["type"].Value) {
-                    this.initLuaToExecuteScript(itemNode.InnerText);
-                    if (this.lua.GetSegmentsCount() == 0) {
-                        this.syncContextForView.Post(this.connectError, null);
-                    } else {
-                        this.urlSegmentsCount = this.lua.GetSegmentsCount();
-                        this.syncContextForView.Post(this.playMp4Url, null);
+            try {
+                XmlNodeList xmlNodeList = this.mp4ScriptXmlDocument.SelectNodes("//mp4");
+                foreach (XmlNode itemNode in xmlNodeList)
+                {
+                    if (this.currentPlayingSourceType == itemNode.Attributes["type"].Value) {
+                        this.initLuaToExecuteScript(itemNode.InnerText);
+                        if (this.lua.GetSegmentsCount() == 0) {
+                            this.syncContextForView.Post(this.connectError, null);
+                        } else {
+                            this.urlSegmentsCount = this.lua.GetSegmentsCount();
+                            this.syncContextForView.Post(this.playMp4Url, null);
+                        }
+                        return;
                     }
-                    return;
                 }
+            } catch (Exception exception) {
+                this.syncContextForView.Post(this.connectError, null);
             }
         }
 
@@ -1590,6 +1596,7 @@ namespace WelneRix
                     Thread thread = new Thread(new ParameterizedThreadStart(this.ResolveMp4ScriptItem));
                     thread.IsBackground = true;
                     thread.Start(itemNode);
+                    break;
                 }
             }
         }
@@ -1782,19 +1789,23 @@ namespace WelneRix
         {
             e.DrawBackground();  
             e.DrawFocusRectangle();
-            StringFormat stringFormat = new StringFormat();
-            stringFormat.Alignment = StringAlignment.Center;
-            stringFormat.LineAlignment = StringAlignment.Center;
-            if (e.Index < 0) return;  
-            if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)  
-            {  
-                using (SolidBrush sb = new SolidBrush(Color.FromArgb(26,26,26)))  
+            using (StringFormat stringFormat = new StringFormat())
+            using (Font font = new Font(FontFamily.GenericSansSerif, 10, FontStyle.Regular))
+            using (SolidBrush textBrush = new SolidBrush(Color.White))
+            {
+                stringFormat.Alignment = StringAlignment.Center;
+                stringFormat.LineAlignment = StringAlignment.Center;
+                if (e.Index < 0) return;  
+                if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)  
                 {  
-                    e.Graphics.FillRectangle(sb, e.Bounds);
-                    e.Graphics.DrawString(episodesList.Items[e.Index].ToString(), new Font(FontFamily.GenericSansSerif, 10, FontStyle.Regular), new SolidBrush(Color.White), e.Bounds, stringFormat);  
-                }  
-            } else {
-                 e.Graphics.DrawString(episodesList.Items[e.Index].ToString(), new Font(FontFamily.GenericSansSerif, 10, FontStyle.Regular), new SolidBrush(Color.White), e.Bounds, stringFormat);  
+                    using (SolidBrush sb = new SolidBrush(Color.FromArgb(26,26,26)))  
+                    {  
+                        e.Graphics.FillRectangle(sb, e.Bounds);
+                        e.Graphics.DrawString(episodesList.Items[e.Index].ToString(), font, textBrush, e.Bounds, stringFormat);  
+                    }  
+                } else {
+                     e.Graphics.DrawString(episodesList.Items[e.Index].ToString(), font, textBrush, e.Bounds, stringFormat);  
+                }
             }
         }
 

@@ -176,13 +176,19 @@ namespace WelneRix
                 db.Open();
                 DataSet ds = new DataSet();
                 SQLiteDataAdapter sda = new SQLiteDataAdapter(sql, db);
-                sda.Fill(ds, "FenveRel_Table");
+                try
+                {
+                    sda.Fill(ds, "FenveRel_Table");
+                }
+                finally
+                {
+                    db.Close();
+                }
                 DataRow insta = null;
                 if (ds.Tables["FenveRel_Table"].Rows.Count > 0)
                 {
                     insta = ds.Tables["FenveRel_Table"].Rows[0];
                 }
-                db.Close();
                 return insta;
             }
         }
@@ -199,8 +205,14 @@ namespace WelneRix
                 DataSet ds = new DataSet();
                 SQLiteDataAdapter sda = new SQLiteDataAdapter(sql, db);
                 sda.SelectCommand.Parameters.AddRange(parameters);
-                sda.Fill(ds, "FenveRel_Table");
-                db.Close();
+                try
+                {
+                    sda.Fill(ds, "FenveRel_Table");
+                }
+                finally
+                {
+                    db.Close();
+                }
                 return ds.Tables["FenveRel_Table"].Rows;
             }
         }

@@ -12,6 +12,7 @@ namespace WelneRix
         public JObject upgradeInfo;
         private HttpDownload download;
         private String filePath;
+        private Timer timer;
 
         public UpgradeForm(JObject upgradeInfo)
         {
@@ -42,7 +43,7 @@ namespace WelneRix
             this.download.DownloadAsync(downUrl, filePath);
 
             //监听下载状态
-            Timer timer = new Timer(1000);
+            timer = new Timer(1000);
             timer.Enabled = true;
             timer.Elapsed += delegate(object timerSender, System.Timers.ElapsedEventArgs timerEvent) {
                 decimal file_size = Math.Round(this.download.fileSize / 1048576m, 2);
@@ -68,7 +69,7 @@ namespace WelneRix
                     });
                 }
 
-                if (downloaded_size > 0 && downloaded_size >= file_size)
+                if (this.download.fileSize > 0 && this.download.totalDownloadedByte >= this.download.fileSize)
                 {
                     //下载完成
                     timer.Stop();
@@ -96,6 +97,7 @@ namespace WelneRix
         private void cancelUpdateBtn_Click(object sender, EventArgs e)
         {
             this.download.stopDownload();
+            this.timer.Dispose();
             this.Dispose();
         }
     }

@@ -98,20 +98,21 @@ namespace WelneRix
 
         /// <summary>
         /// Copies the stream from its current position to its end into file_path, replacing any
-        /// existing file. The stream itself is left open.
+        /// existing file. The stream itself is left open. Returns false when the copy failed.
         /// </summary>
-        public static void WriteBinaryFile(Stream stream, String file_path)
+        public static bool WriteBinaryFile(Stream stream, String file_path)
         {
             // The copy goes in 4 KB chunks, so the source does not need to be seekable or of known
             // length.
             byte[] buffer = new byte[4096];
+            Stream output = null;
             try
             {
                 if (File.Exists(file_path))
                 {
                     File.Delete(file_path);
                 }
-                Stream output = File.Create(file_path);
+                output = File.Create(file_path);
                 int bytesread;
                 do
                 {
@@ -127,7 +128,16 @@ namespace WelneRix
             }
             catch (Exception e)
             {
+                return false;
             }
+            finally
+            {
+                if (output != null)
+                {
+                    output.Close();
+                }
+            }
+            return true;
         }
 
         /// <summary>

@@ -416,12 +416,15 @@ namespace WelneRix.downloader
                     }
 
                     // 一次启动一段
-                    Thread newThread = CreateThreadAndStartDownloadASegment();
-                    if (newThread != null)
-                        lock (downloadingThreads)
-                        {
+                    // The list stays locked until the new thread is in it, so a thread that ends
+                    // at once still finds itself there to remove.
+                    Thread newThread;
+                    lock (downloadingThreads)
+                    {
+                        newThread = CreateThreadAndStartDownloadASegment();
+                        if (newThread != null)
                             downloadingThreads.Add(newThread);
-                        }
+                    }
 
                     // The task is finished only when nothing is left to start and nothing is
                     // running; the result is then checked segment by segment.
@@ -610,7 +613,7 @@ namespace WelneRix.downloader
                         // A short reply with no Content-Range is taken as not being real segment
                         // data; the thread gives up on this segment for this run.
                         if (response.ContentLength < 100 * 1024
-                            && response.GetResponseHeader("Content-Range") == null)
+                            && String.IsNullOrEmpty(response.GetResponseHeader("Content-Range")))
                         {
                             request.Abort();
                             RemoveCurrentDownloadingThread();
@@ -649,7 +652,9 @@ namespace WelneRix.downloader
                     // file is treated as stale and downloaded again.
                     if (fileSizes[index] > 0 && fileSize != fileSizes[index])
                     {
+                        response.Close();
                         fileInfo.Delete();
+                        fileSizes[index] = 0;
                         fileSizesDownloaded[index] = 0;
                         _StartDownloadSegment(o);
                         return;
@@ -662,8 +667,10 @@ namespace WelneRix.downloader
                     || response.StatusCode == HttpStatusCode.PartialContent)
                 {
                     // Opened for append because any resume offset was already requested in the
-                    // Range header.
-                    fileStream = fileInfo.Open(FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
+                    // Range header; a full 200 reply ignored that range, so it starts the file over.
+                    if (response.StatusCode == HttpStatusCode.OK)
+                        fileSizesDownloaded[index] = 0;
+                    fileStream = fileInfo.Open(response.StatusCode == HttpStatusCode.OK ? FileMode.Create : FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
 
                     Stream stream = response.GetResponseStream();
                     var buffer = new byte[8192];
@@ -689,6 +696,7 @@ namespace WelneRix.downloader
                         fileStream.Write(buffer, 0, recLen);
                     }
                     fileStream.Close();
+                    response.Close();
                 }
             }
             catch (Exception)
@@ -708,13 +716,14 @@ namespace WelneRix.downloader
         //set all the headers
         private HttpWebRequest setHttpHeader(HttpWebRequest request)
         {
-            // An invalid or restricted header throws, and any headers after it in the loop are
-            // then left unset.
-            try
+            // The script's User-Agent header, if any, replaces downloadUserAgent. An invalid or
+            // restricted header throws and is left unset; the headers after it are still set.
+            request.UserAgent = downloadUserAgent;
+            if (httpHeaders != null)
             {
-                if (httpHeaders != null)
+                foreach (KeyValuePair<String, String> header in httpHeaders)
                 {
-                    foreach (KeyValuePair<String, String> header in httpHeaders)
+                    try
                     {
                         if (header.Key == "User-Agent")
                         {
@@ -729,10 +738,10 @@ namespace WelneRix.downloader
                             request.Headers.Add(header.Key, header.Value);
                         }
                     }
+                    catch (Exception)
+                    {
+                    }
                 }
-            }
-            catch (Exception)
-            {
             }
             return request;
         }

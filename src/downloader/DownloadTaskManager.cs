@@ -57,6 +57,7 @@ namespace WelneRix.downloader
         
 
         private static DownloadTaskManager _sharedManager = null;
+        private static System.Timers.Timer timer;
         /// <summary>
         /// Lazy singleton with no locking. Creating it loads and starts every saved task, so the
         /// first call should come from a single thread.
@@ -73,8 +74,11 @@ namespace WelneRix.downloader
                 // 2013-1-4，因之前搞的那个bug的原因就是限制了链接数，现在发现文件越来越小，但还在下载的问题就解决了，是api出了retina data为空的问题，不过和链接数无关
                 ServicePointManager.DefaultConnectionLimit = 100;
                 // Every 5 s the timer rebuilds the manager if it has been cleared. The tasks are
-                // reloaded and restarted, and the old instance's threads are not stopped.
-                System.Timers.Timer timer = new System.Timers.Timer(5000);
+                // reloaded and restarted, and the old instance's threads are not stopped. One
+                // timer serves every later instance.
+                if (timer != null)
+                    return _sharedManager;
+                timer = new System.Timers.Timer(5000);
                 timer.Enabled = true;
                 timer.Elapsed += new System.Timers.ElapsedEventHandler((timerSender, timerEvent) =>
                 {

@@ -67,9 +67,9 @@ namespace WelneRix.elleria
                     }
 
                     impressions = new List<string>();
-                    // Impressions are read from the original document, not from the fetched
-                    // wrapper target.
-                    XmlNodeList impressionNodes = xmlDocument.SelectNodes("//Impression");
+                    // Impressions are read from the ad's own document, the fetched wrapper target
+                    // when there is one; the wrapper's own impressions are kept in the wrapper.
+                    XmlNodeList impressionNodes = ad.SelectNodes("//Impression");
                     foreach (XmlNode impressionNode in impressionNodes)
                     {
                         impressions.Add(impressionNode.InnerText);
@@ -88,6 +88,8 @@ namespace WelneRix.elleria
             }
             catch (Exception)
             {
+                // A description that fails part way counts as no ad.
+                adId = null;
             }
         }
 
@@ -148,14 +150,14 @@ namespace WelneRix.elleria
         }
 
         /// <summary>
-        /// Integer division; for example a duration of 30 gives marks at 7, 15 and 21 seconds. Only
+        /// Integer division; for example a duration of 30 gives marks at 7, 15 and 22 seconds. Only
         /// an exact match of current_time sends a ping, so a skipped second misses that mark.
         /// </summary>
         public void doPlayingTrackingAsync(int current_time, int duration)
         {
             int first_quartile = Convert.ToInt32(duration / 4);
             int midpoint = Convert.ToInt32(duration / 2);
-            int third_quartile = Convert.ToInt32(duration / 4 * 3);
+            int third_quartile = Convert.ToInt32(duration * 3 / 4);
 
             if (current_time == first_quartile)
             {

@@ -131,7 +131,11 @@ namespace WelneRix.models
                 {
                     //返回的是流，需要写到文件里
                     stream = binaryResponse.GetResponseStream();
-                    Util.WriteBinaryFile(stream, target_path + file);
+                    if (!Util.WriteBinaryFile(stream, target_path + file))
+                    {
+                        this.isUpgradeSuccess = false;
+                        break;
+                    }
                 }
                 else
                 {
@@ -166,16 +170,16 @@ namespace WelneRix.models
             }
             else 
             {
-                try //如果文件被占用无法删除，还是返回成功
+                try //如果文件被占用无法替换，不记录新版本，还是返回成功
                 {
                     Directory.Delete(source_path, true);
                     Directory.Move(target_path, source_path); //改名
+                    if (lastest_version > 0)
+                    {
+                        Config.SetValue("web_version", Convert.ToString(lastest_version));
+                    }
                 }
                 catch (Exception e) { }
-                if (lastest_version > 0)
-                {
-                    Config.SetValue("web_version", Convert.ToString(lastest_version));
-                }
             }
             upgradeCompletedDelegate();
         }

@@ -63,6 +63,7 @@ namespace WelneRix.Tests
             wrapped.initWithXml(wrapper);
             Assert.Equal("http://ads.example/vast/actual.xml", wrapped.wrapper.vastAdTagUri);
             Assert.Equal(new[] { "http://ads.example/wrapper-imp" }, wrapped.wrapper.impressions);
+            Assert.Equal(new[] { "http://ads.example/imp" }, wrapped.impressions);
             Assert.Equal("ad-1", wrapped.adId);
         }
 

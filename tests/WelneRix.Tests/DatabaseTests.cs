@@ -59,5 +59,14 @@ namespace WelneRix.Tests
             Config.Delete("it's");
             Assert.Null(Config.GetValue("it's"));
         }
+
+        [Fact]
+        public void AQueryThatFailsLeavesTheDatabaseUsable()
+        {
+            Assert.ThrowsAny<Exception>(() => Sqlite.FindBySql("select * from missing"));
+            Assert.ThrowsAny<Exception>(() => Sqlite.FindAllBySql("select * from missing"));
+            Config.SetValue("clarity", "1");
+            Assert.Equal("1", Config.GetValue("clarity"));
+        }
     }
 }

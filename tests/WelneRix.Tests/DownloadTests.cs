@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using WelneRix.downloader;
 using Xunit;
@@ -100,6 +103,105 @@ function segmentUrl(i) return ""http://media.example/hd"" .. i .. "".ts"" end
             Assert.True(WaitFor(() => task.Status == DownloadTaskStatus.Completed, 30000), task.Status.ToString());
             Assert.Contains("GET http://media.example/hd0.ts HTTP/1.1 Range: bytes=60000-", HostLog);
             Assert.Equal(Segment(150000, 1), File.ReadAllBytes(Path.Combine(folder, "0.ts")));
+        }
+
+        [Fact]
+        public void APartialSegmentStartsOverWhenTheServerIgnoresTheRange()
+        {
+            ServeVideo();
+            DownloadTask probe = new DownloadTask(ScriptUrl + "&type=youku");
+            string folder = Path.Combine(DownloadTaskManager.SharedManager().DownloadFolderRootPath, probe.SaveFolderName);
+            Directory.CreateDirectory(folder);
+            File.WriteAllBytes(Path.Combine(folder, "0.ts"), Segment(150000, 1).Take(60000).ToArray());
+
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            TcpListener listener = RangeIgnoringProxy();
+            WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            try
+            {
+                DownloadTask task = DownloadTaskManager.SharedManager().StartTaskByMp4ScriptUrl(ScriptUrl + "&type=youku");
+                Assert.True(WaitFor(() => task.Status == DownloadTaskStatus.Completed, 30000), task.Status.ToString());
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+                listener.Stop();
+            }
+            Assert.Equal(Segment(150000, 1), File.ReadAllBytes(Path.Combine(folder, "0.ts")));
+        }
+
+        /// <summary>
+        /// A proxy in front of the host stand-in that drops the Range header, as a server that
+        /// ignores ranges answers.
+        /// </summary>
+        private static TcpListener RangeIgnoringProxy()
+        {
+            Uri host = new Uri(Environment.GetEnvironmentVariable("http_proxy"));
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    TcpClient client;
+                    try
+                    {
+                        client = listener.AcceptTcpClient();
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
+                    using (client)
+                    using (TcpClient upstream = new TcpClient(host.Host, host.Port))
+                    {
+                        NetworkStream stream = client.GetStream();
+                        StringBuilder head = new StringBuilder();
+                        for (string line = ReadLine(stream); line.Length > 0; line = ReadLine(stream))
+                        {
+                            if (!line.StartsWith("Range:", StringComparison.OrdinalIgnoreCase))
+                                head.Append(line).Append("\r\n");
+                        }
+                        byte[] bytes = Encoding.ASCII.GetBytes(head.Append("\r\n").ToString());
+                        upstream.GetStream().Write(bytes, 0, bytes.Length);
+                        upstream.GetStream().CopyTo(stream);
+                    }
+                }
+            }) { IsBackground = true }.Start();
+            return listener;
+        }
+
+        private static string ReadLine(Stream stream)
+        {
+            StringBuilder line = new StringBuilder();
+            for (int b = stream.ReadByte(); b >= 0 && b != '\n'; b = stream.ReadByte())
+            {
+                if (b != '\r')
+                    line.Append((char)b);
+            }
+            return line.ToString();
+        }
+
+        [Fact]
+        public void ARestartedSegmentIsFetchedWholeWhenItsSizeChangedAndKeptWhenTheRetryIsShort()
+        {
+            ServeVideo();
+            DownloadTask task = DownloadTaskManager.SharedManager().StartTaskByMp4ScriptUrl(ScriptUrl);
+            Assert.True(WaitFor(() => task.Status == DownloadTaskStatus.Completed, 30000), task.Status.ToString());
+            string folder = Folder(task);
+            task.Status = DownloadTaskStatus.Failed;
+            task.Stop();
+
+            // Segment 0 has a new size on the server; segment 1 now answers with a short page.
+            File.WriteAllBytes(Path.Combine(folder, "0.ts"), Segment(150000, 1).Take(60000).ToArray());
+            File.WriteAllBytes(Path.Combine(folder, "1.ts"), Segment(120000, 2).Take(60000).ToArray());
+            Serve("http://media.example/hd0.ts", Segment(140000, 3));
+            Serve("http://media.example/hd1.ts", "<html>expired</html>");
+            DownloadTaskManager.SharedManager().clearSharedManager();
+            DownloadTask loaded = DownloadTaskManager.SharedManager().FindTask(7, 2);
+            Assert.True(WaitFor(() => loaded.Status == DownloadTaskStatus.Failed, 30000), loaded.Status.ToString());
+            Assert.Equal(Segment(140000, 3), File.ReadAllBytes(Path.Combine(folder, "0.ts")));
+            Assert.Equal(Segment(120000, 2).Take(60000), File.ReadAllBytes(Path.Combine(folder, "1.ts")));
         }
     }
 }

@@ -70,6 +70,50 @@ namespace WelneRix.Tests
         }
 
         [Fact]
+        public void TheDownloadOfTheInstallerEndsOnlyOnceEveryByteIsIn()
+        {
+            UpgradeForm form = new UpgradeForm(JObject.Parse("{\"whatisnew\":\"new\",\"downurl\":\"http://updates.example/none.exe\"}"));
+            form.Show();
+            ((Button)form.Controls.Find("updateBtn", true).Single()).PerformClick();
+            System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            HttpDownload download = (HttpDownload)typeof(UpgradeForm).GetField("download", flags).GetValue(form);
+            System.Timers.Timer timer = (System.Timers.Timer)typeof(UpgradeForm).GetField("timer", flags).GetValue(form);
+            Thread.Sleep(500);
+
+            // 4.77 MB of 4.77 MB, with 2000 bytes still to come: the installer is not started yet.
+            download.fileSize = 5000000;
+            download.totalDownloadedByte = 4998000;
+            Assert.True(WaitFor(() => form.Controls.Find("progressLabel", true).Single().Text == "4.77M/4.77M"));
+            Thread.Sleep(1500);
+            Assert.True(timer.Enabled);
+
+            download.totalDownloadedByte = 5000000;
+            Assert.True(WaitFor(() => !timer.Enabled, 5000));
+        }
+
+        [Fact]
+        public void ALocallyKeptPageIsAnsweredWithTheWholeFile()
+        {
+            MainForm form = new MainForm();
+            File.WriteAllText(Path.Combine(Util.ApplicationDataPath, "src", "index.html"), "<html>local</html>");
+            LocalAnswer answer = new LocalAnswer();
+            form.OnBeforeResourceLoad(null, answer);
+            Assert.Equal("<html>local</html>", new StreamReader(answer.Stream).ReadToEnd());
+        }
+
+        private class LocalAnswer : CefSharp.IRequestResponse, CefSharp.IRequest
+        {
+            public Stream Stream;
+            public CefSharp.IRequest Request { get { return this; } }
+            public string Url { get { return Util.WEB_ROOT; } }
+
+            public void RespondWith(Stream stream, string mimeType)
+            {
+                Stream = stream;
+            }
+        }
+
+        [Fact]
         public void TheManualDownloadLinkOpensTheDownloadAddressInTheBrowser()
         {
             string opened = Path.Combine(Root, "opened.txt"), browser = Path.Combine(Root, "browser.sh");
@@ -101,7 +145,17 @@ namespace WelneRix.Tests
             Assert.Equal("var v = 38;", File.ReadAllText(src + "/js/app.js"));
             Assert.Equal("38", Config.GetValue("web_version"));
 
+            // A file that cannot be written (its folder is new) fails the version.
             Serve("http://updates.example/mac-releases/version.txt", "39");
+            Serve("http://updates.example/mac-releases/39/diff.txt", "/index.html\n/fonts/a.woff\n");
+            Serve("http://updates.example/mac-releases/39/src/index.html", "<html>39</html>");
+            Serve("http://updates.example/mac-releases/39/src/fonts/a.woff", "font");
+            new Upgrade().doCheckVersion(() => { });
+            Assert.True(WaitFor(() => HostLog.Contains("39/src/fonts/a.woff")));
+            Assert.True(WaitFor(() => !Directory.Exists(src + "_temporary")));
+            Assert.Equal("38", Config.GetValue("web_version"));
+            Assert.Equal("<html>38</html>", File.ReadAllText(src + "/index.html"));
+
             Serve("http://updates.example/mac-releases/39/diff.txt", "/../escaped.html\n");
             Serve("http://updates.example/mac-releases/39/src/../escaped.html", "no");
             new Upgrade().doCheckVersion(() => { });
