@@ -131,7 +131,10 @@ namespace WelneRix.models
                 {
                     //返回的是流，需要写到文件里
                     stream = binaryResponse.GetResponseStream();
-                    if (!Util.WriteBinaryFile(stream, target_path + file))
+                    bool written = Util.WriteBinaryFile(stream, target_path + file);
+                    //关闭响应，连接才会释放
+                    binaryResponse.Close();
+                    if (!written)
                     {
                         this.isUpgradeSuccess = false;
                         break;
@@ -139,6 +142,10 @@ namespace WelneRix.models
                 }
                 else
                 {
+                    if (binaryResponse != null)
+                    {
+                        binaryResponse.Close();
+                    }
                     this.isUpgradeSuccess = false;
                     break;   //跳出循环
                 }

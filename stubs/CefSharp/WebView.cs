@@ -1,5 +1,6 @@
 // Stand-in for CefSharp.WinForms.WebView. It draws the address it holds and, when the request
-// handler answered the document locally, the size of that answer. It fetches nothing and runs no
+// handler answered the document locally, the size of that answer (the bytes from the stream's
+// position on, as a browser reads them). It fetches nothing and runs no
 // JavaScript. The page's side of the bridge is SendToNative (also reached by typing a message into
 // its input line and pressing Enter); EvaluateScript answers only the bridge's _fetchQueue and
 // writes every other script to standard output.
@@ -63,7 +64,7 @@ namespace CefSharp.WinForms
                 RequestResponse requestResponse = new RequestResponse(url);
                 RequestHandler.OnBeforeResourceLoad(this, requestResponse);
                 if (requestResponse.Stream != null)
-                    answeredBytes = requestResponse.Stream.Length;
+                    answeredBytes = requestResponse.Stream.Length - requestResponse.Stream.Position;
             }
             if (LoadCompleted != null)
                 LoadCompleted(this, EventArgs.Empty);

@@ -139,8 +139,20 @@ namespace WelneRix.Tests
             Serve("http://updates.example/mac-releases/38/src/js/app.js", "var v = 38;");
             Directory.CreateDirectory(src + "/js");
             bool completed = false;
-            new Upgrade().doCheckVersion(() => completed = true);
-            Assert.True(WaitFor(() => completed));
+            // Two connections to a host, as the program has until the download manager starts:
+            // the files fetched must give theirs back for the next request to get through.
+            System.Net.ServicePoint connections = System.Net.ServicePointManager.FindServicePoint(new Uri("http://updates.example/"), System.Net.WebRequest.DefaultWebProxy);
+            connections.ConnectionLimit = 2;
+            try
+            {
+                new Upgrade().doCheckVersion(() => completed = true);
+                Assert.True(WaitFor(() => completed));
+                Assert.Equal("38", HttpRequest.DoGet("http://updates.example/mac-releases/version.txt").Content);
+            }
+            finally
+            {
+                connections.ConnectionLimit = System.Net.ServicePointManager.DefaultConnectionLimit;
+            }
             Assert.Equal("<html>38</html>", File.ReadAllText(src + "/index.html"));
             Assert.Equal("var v = 38;", File.ReadAllText(src + "/js/app.js"));
             Assert.Equal("38", Config.GetValue("web_version"));
