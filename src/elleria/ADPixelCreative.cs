@@ -10,7 +10,7 @@ namespace WelneRix.elleria
     /// </summary>
     class ADPixelCreative
     {
-        public Dictionary<string, string> trackingEvents;
+        public Dictionary<string, string> trackingEvents = new Dictionary<string, string>();
         public string clickThrough;
         public List<string> clickTrackings;
         public int duration;

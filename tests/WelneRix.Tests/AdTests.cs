@@ -63,8 +63,14 @@ namespace WelneRix.Tests
             wrapped.initWithXml(wrapper);
             Assert.Equal("http://ads.example/vast/actual.xml", wrapped.wrapper.vastAdTagUri);
             Assert.Equal(new[] { "http://ads.example/wrapper-imp" }, wrapped.wrapper.impressions);
-            Assert.Equal(new[] { "http://ads.example/imp" }, wrapped.impressions);
             Assert.Equal("ad-1", wrapped.adId);
+
+            // The ad's own impressions and the wrapper's are each pinged once, though the wrapper
+            // has no creative of its own.
+            wrapped.doStartTrackingAsync();
+            Assert.True(WaitFor(() => HostLog.Contains("GET http://ads.example/imp ") && HostLog.Contains("GET http://ads.example/wrapper-imp ")));
+            System.Threading.Thread.Sleep(500);
+            Assert.Single(HostLog.Split('\n'), line => line.StartsWith("GET http://ads.example/wrapper-imp "));
         }
 
         [Fact]
