@@ -90,23 +90,10 @@ function segmentUrl(i) return ""http://media.example/hd"" .. i .. "".ts"" end
             Assert.True(WaitFor(() => !Directory.Exists(folder)));
         }
 
-        [Fact]
-        public void AStoppedDownloadResumesEachPartialSegmentWithARangeRequest()
-        {
-            ServeVideo();
-            DownloadTask probe = new DownloadTask(ScriptUrl + "&type=youku");
-            string folder = Path.Combine(DownloadTaskManager.SharedManager().DownloadFolderRootPath, probe.SaveFolderName);
-            Directory.CreateDirectory(folder);
-            File.WriteAllBytes(Path.Combine(folder, "0.ts"), Segment(150000, 1).Take(60000).ToArray());
-
-            DownloadTask task = DownloadTaskManager.SharedManager().StartTaskByMp4ScriptUrl(ScriptUrl + "&type=youku");
-            Assert.True(WaitFor(() => task.Status == DownloadTaskStatus.Completed, 30000), task.Status.ToString());
-            Assert.Contains("GET http://media.example/hd0.ts HTTP/1.1 Range: bytes=60000-", HostLog);
-            Assert.Equal(Segment(150000, 1), File.ReadAllBytes(Path.Combine(folder, "0.ts")));
-        }
-
-        [Fact]
-        public void APartialSegmentStartsOverWhenTheServerIgnoresTheRange()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AStoppedDownloadResumesEachPartialSegmentWithARangeRequestOrStartsItOverWhenTheServerIgnoresIt(bool rangeIgnored)
         {
             ServeVideo();
             DownloadTask probe = new DownloadTask(ScriptUrl + "&type=youku");
@@ -116,7 +103,8 @@ function segmentUrl(i) return ""http://media.example/hd"" .. i .. "".ts"" end
 
             IWebProxy proxy = WebRequest.DefaultWebProxy;
             TcpListener listener = RangeIgnoringProxy();
-            WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            if (rangeIgnored)
+                WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
             try
             {
                 DownloadTask task = DownloadTaskManager.SharedManager().StartTaskByMp4ScriptUrl(ScriptUrl + "&type=youku");
@@ -127,6 +115,7 @@ function segmentUrl(i) return ""http://media.example/hd"" .. i .. "".ts"" end
                 WebRequest.DefaultWebProxy = proxy;
                 listener.Stop();
             }
+            Assert.Contains("GET http://media.example/hd0.ts HTTP/1.1" + (rangeIgnored ? Environment.NewLine : " Range: bytes=60000-"), HostLog);
             Assert.Equal(Segment(150000, 1), File.ReadAllBytes(Path.Combine(folder, "0.ts")));
         }
 
