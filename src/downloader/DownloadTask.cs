@@ -668,9 +668,10 @@ namespace WelneRix.downloader
                 {
                     // Opened for append because any resume offset was already requested in the
                     // Range header; a full 200 reply ignored that range, so it starts the file over.
-                    if (response.StatusCode == HttpStatusCode.OK)
+                    bool startsOver = response.StatusCode == HttpStatusCode.OK;
+                    if (startsOver)
                         fileSizesDownloaded[index] = 0;
-                    fileStream = fileInfo.Open(response.StatusCode == HttpStatusCode.OK ? FileMode.Create : FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
+                    fileStream = fileInfo.Open(startsOver ? FileMode.Create : FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
 
                     Stream stream = response.GetResponseStream();
                     var buffer = new byte[8192];

@@ -127,27 +127,23 @@ namespace WelneRix.models
                 }
                 url = String.Format("http://updates.example/mac-releases/{0}/src{1}", version, file);
                 binaryResponse = HttpRequest.DoGetBinary(url);
-                if (binaryResponse != null && binaryResponse.StatusCode == HttpStatusCode.OK)
+                using (binaryResponse) //关闭响应，连接才会释放
                 {
-                    //返回的是流，需要写到文件里
-                    stream = binaryResponse.GetResponseStream();
-                    bool written = Util.WriteBinaryFile(stream, target_path + file);
-                    //关闭响应，连接才会释放
-                    binaryResponse.Close();
-                    if (!written)
+                    if (binaryResponse != null && binaryResponse.StatusCode == HttpStatusCode.OK)
+                    {
+                        //返回的是流，需要写到文件里
+                        stream = binaryResponse.GetResponseStream();
+                        if (!Util.WriteBinaryFile(stream, target_path + file))
+                        {
+                            this.isUpgradeSuccess = false;
+                            break;
+                        }
+                    }
+                    else
                     {
                         this.isUpgradeSuccess = false;
-                        break;
+                        break;   //跳出循环
                     }
-                }
-                else
-                {
-                    if (binaryResponse != null)
-                    {
-                        binaryResponse.Close();
-                    }
-                    this.isUpgradeSuccess = false;
-                    break;   //跳出循环
                 }
             }
         }
