@@ -142,7 +142,7 @@ namespace WelneRix
 					JObject jObj = (JObject)JsonConvert.DeserializeObject(response.Content);
 					if (jObj != null)
 					{
-						models.Config.SetValue("main_form_menu_key", response.Content);
+						Config.SetValue(Config.MAIN_FORM_MENU_KEY, response.Content);
 					}
 				}
 			}
@@ -154,12 +154,12 @@ namespace WelneRix
 
 		private void loadLocalMenu()
 		{
-			string content = models.Config.GetValue("main_form_menu_key");
+			string content = Config.GetValue(Config.MAIN_FORM_MENU_KEY);
 			if (content == null)
 			{
 				string menuPath = System.IO.Directory.GetCurrentDirectory() + "\\menu.txt";
 				content = Util.ReadFile(menuPath);
-				models.Config.SetValue("main_form_menu_key", content);
+				Config.SetValue(Config.MAIN_FORM_MENU_KEY, content);
 			}
 
 			if (content != null)
@@ -197,7 +197,7 @@ namespace WelneRix
 				menuStr += "{\"title\":\"缓存\",\"type\":\"menu\",\"url\":\"#downloads\"},";
 				menuStr += "{\"title\":\"收藏\",\"type\":\"menu\",\"url\":\"#favorites\"}";
 				menuStr += "]}";
-				models.Config.SetValue("main_form_menu_key", menuStr);
+				Config.SetValue(Config.MAIN_FORM_MENU_KEY, menuStr);
 
 				JObject jObj = (JObject)JsonConvert.DeserializeObject(menuStr);
 				jArr = (JArray)jObj["data"];

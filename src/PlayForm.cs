@@ -162,7 +162,7 @@ namespace WelneRix
         public PlayForm()
         {
             InitializeComponent();
-            string clarityStr = Config.GetValue("clarity");
+            string clarityStr = Config.GetValue(Config.CLARITY_KEY);
             if (clarityStr != null)
             {
                 this.clarity = Convert.ToInt32(clarityStr);
@@ -301,7 +301,7 @@ namespace WelneRix
                                         vlc_player_.PlayUrl(adPixel.creative.mediaUrl);
                                         // Records when this ad started; loadAd measures the
                                         // spacing interval from this value.
-                                        Config.SetValue("ad_last_play_time_key", Convert.ToString(Util.CurrentTimeStamp));
+                                        Config.SetValue(Config.AD_LAST_PLAY_TIME_KEY, Convert.ToString(Util.CurrentTimeStamp));
                                     }));
                                 }
                                 return;
@@ -314,7 +314,7 @@ namespace WelneRix
                                 parentForm.Invoke(new MethodInvoker(delegate {
                                     adTrack.trackEvent(3, "local");
                                     vlc_player_.PlayFile(fileName);
-                                    Config.SetValue("ad_last_play_time_key", Convert.ToString(Util.CurrentTimeStamp));
+                                    Config.SetValue(Config.AD_LAST_PLAY_TIME_KEY, Convert.ToString(Util.CurrentTimeStamp));
                                 }));
                             }
                             return;
@@ -367,7 +367,7 @@ namespace WelneRix
                         }
                     }
                     int adLastPlayTime = 0;
-                    String adLastPlayTimeStr = Config.GetValue("ad_last_play_time_key");
+                    String adLastPlayTimeStr = Config.GetValue(Config.AD_LAST_PLAY_TIME_KEY);
                     if (adLastPlayTimeStr != null) {
                         adLastPlayTime = Convert.ToInt32(adLastPlayTimeStr);
                     }
@@ -1577,7 +1577,7 @@ namespace WelneRix
                 this.fluentFirst.BackColor = Color.FromArgb(26,26,26);
                 this.clarityFirst.BackColor = Color.Black;
             }
-            Config.SetValue("clarity",this.clarity.ToString());
+            Config.SetValue(Config.CLARITY_KEY,this.clarity.ToString());
             this.offset = this.calculateCurrentOffset();
             this.vlc_player_.Stop();
             this.initPlayFormComponets();

@@ -28,7 +28,7 @@ namespace WelneRix
             // runs every upgrade from the first one.
             int database_version = 0;
             if(File.Exists(upgrade_1_path)){
-                string ret = models.Config.GetValue("upgrade_db_version");
+                string ret = models.Config.GetValue(models.Config.UPGRADE_DB_VERSION_KEY);
                 if(ret != null){
                     database_version = Convert.ToInt32(ret);
                 }
@@ -56,7 +56,7 @@ namespace WelneRix
             }
             // Recorded only after the chosen steps have run; it is read back through
             // models.Config, which uses the config table rebuilt in step 3.
-            models.Config.SetValue("upgrade_db_version", Convert.ToString(MAX_UPGRADE_ID));
+            models.Config.SetValue(models.Config.UPGRADE_DB_VERSION_KEY, Convert.ToString(MAX_UPGRADE_ID));
         }
 
         public static void upgrade_1()

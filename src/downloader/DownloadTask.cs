@@ -822,7 +822,7 @@ namespace WelneRix.downloader
                 lua = new LuaScript();
                 // Clarity comes from the app config; it stays 0 when the value is missing or not a
                 // number.
-                int.TryParse(Config.GetValue("clarity"), out lua.clarity);
+                int.TryParse(Config.GetValue(Config.CLARITY_KEY), out lua.clarity);
                 lua.ExecuteEncrypted(scriptEncrypted);
                 lua.DefinitionCall(lua.clarity == 1);
 

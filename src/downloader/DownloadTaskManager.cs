@@ -35,7 +35,7 @@ namespace WelneRix.downloader
             {
                 if (_downloadFolderRootPath == null)
                 {
-                    String path = Config.GetValue("download_folder_root_path");
+                    String path = Config.GetValue(Config.DOWNLOAD_FOLDER_ROOT_PATH_KEY);
                     if (path != null)
                     {
                         _downloadFolderRootPath = path;
@@ -51,7 +51,7 @@ namespace WelneRix.downloader
             set
             {
                 _downloadFolderRootPath = value;
-                Config.SetValue("download_folder_root_path", _downloadFolderRootPath);
+                Config.SetValue(Config.DOWNLOAD_FOLDER_ROOT_PATH_KEY, _downloadFolderRootPath);
             }
         }
         

@@ -64,7 +64,7 @@ namespace WelneRix.elleria
                 // fetch has finished during this run.
                 if (configuration == null)
                 {
-                    string conf = models.Config.GetValue("ad_configuration_key");
+                    string conf = models.Config.GetValue(models.Config.AD_CONFIGURATION_KEY);
                     if (conf != null)
                         configuration = (JObject)JsonConvert.DeserializeObject(conf);
                 }
@@ -184,7 +184,7 @@ namespace WelneRix.elleria
             {
                 if (configuration == null)
                 {
-                    string conf = models.Config.GetValue("ad_configuration_key");
+                    string conf = models.Config.GetValue(models.Config.AD_CONFIGURATION_KEY);
                     if (conf != null)
                         configuration = (JObject)JsonConvert.DeserializeObject(conf);
                 }
@@ -247,7 +247,7 @@ namespace WelneRix.elleria
                     // The response is cached only if it parses, so a malformed reply never
                     // replaces the saved configuration.
                     configuration = (JObject)JsonConvert.DeserializeObject(response.Content);
-                    models.Config.SetValue("ad_configuration_key", response.Content);
+                    models.Config.SetValue(models.Config.AD_CONFIGURATION_KEY, response.Content);
                 }
                 catch (Exception)
                 {

@@ -10,7 +10,7 @@ namespace WelneRix.models
     class Upgrade
     {
         private int lastest_version = 0;
-        private int current_version =  37;   // 当前应程序打包的版本号
+        private int current_version = Config.WEB_VERSION_DEFAULT;   // 当前应程序打包的版本号
         private string source_path;
         private string target_path;   // 存放升级文件的目录，升级成功之后会复制到source_path里到，
         private Upgrade.UpgradeCompletedDelegate upgradeCompletedDelegate;
@@ -29,25 +29,25 @@ namespace WelneRix.models
             if (Directory.Exists(dst))
             {
                 //检查版本
-                string web_version = Config.GetValue("web_version");
+                string web_version = Config.GetValue(Config.WEB_VERSION_KEY);
                 if (current_version > Convert.ToInt32(web_version) || !File.Exists(dst + "\\" + "index.html"))
                 {
                     Directory.Delete(dst, true);
                     Util.CopyFiles(src, dst);
-                    Config.SetValue("web_version", Convert.ToString(current_version));
+                    Config.SetValue(Config.WEB_VERSION_KEY, Convert.ToString(current_version));
                 }
             }
             else
             {
                 Util.CopyFiles(src, dst);
-                Config.SetValue("web_version", Convert.ToString(37));
+                Config.SetValue(Config.WEB_VERSION_KEY, Convert.ToString(Config.WEB_VERSION_DEFAULT));
             }
         }
         //检查版本
         public void doCheckVersion(Upgrade.UpgradeCompletedDelegate callback) {
             this.upgradeCompletedDelegate = callback;
 
-            string web_version = Config.GetValue("web_version");
+            string web_version = Config.GetValue(Config.WEB_VERSION_KEY);
             if (web_version != null) {
                 current_version = Convert.ToInt32(web_version);
             }
@@ -179,7 +179,7 @@ namespace WelneRix.models
                     Directory.Move(target_path, source_path); //改名
                     if (lastest_version > 0)
                     {
-                        Config.SetValue("web_version", Convert.ToString(lastest_version));
+                        Config.SetValue(Config.WEB_VERSION_KEY, Convert.ToString(lastest_version));
                     }
                 }
                 catch (Exception e) { }
