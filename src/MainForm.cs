@@ -379,7 +379,7 @@ namespace WelneRix
 		/// </summary>
 		private void searchContent_KeyPress(object sender, KeyPressEventArgs e)
 		{
-			if (e.KeyChar == (char)13)
+			if (e.KeyChar == (char)Keys.Enter)
 			{
 				if(searchContent.Text=="") return;
 				searchInputPanel.Visible = false;

@@ -243,7 +243,7 @@ namespace WelneRix
                     xmlDocument.LoadXml(adResponse.Content);
                     adPixel = new ADPixel();
                     adPixel.initWithXml(xmlDocument);
-                    adTrack.trackEvent(2, adPixel);
+                    adTrack.trackEvent(ADTrack.EVENT_REQUEST_AD_END, adPixel);
                     if (adPixel.adId != null) {
                         if (adPixel.creative != null && adPixel.creative.skipOffset > 0) {
                             adSkipTime = adPixel.creative.skipOffset;
@@ -297,7 +297,7 @@ namespace WelneRix
                                 {
                                     Form parentForm = Application.OpenForms[0];
                                     parentForm.Invoke(new MethodInvoker(delegate {
-                                        adTrack.trackEvent(3, "net");
+                                        adTrack.trackEvent(ADTrack.EVENT_PLAY_FOR_AD_INIT, "net");
                                         vlc_player_.PlayUrl(adPixel.creative.mediaUrl);
                                         // Records when this ad started; loadAd measures the
                                         // spacing interval from this value.
@@ -312,7 +312,7 @@ namespace WelneRix
                             if (Application.OpenForms.Count > 0) {
                                 Form parentForm = Application.OpenForms[0];
                                 parentForm.Invoke(new MethodInvoker(delegate {
-                                    adTrack.trackEvent(3, "local");
+                                    adTrack.trackEvent(ADTrack.EVENT_PLAY_FOR_AD_INIT, "local");
                                     vlc_player_.PlayFile(fileName);
                                     Config.SetValue(Config.AD_LAST_PLAY_TIME_KEY, Convert.ToString(Util.CurrentTimeStamp));
                                 }));
@@ -376,7 +376,7 @@ namespace WelneRix
                     // adLastPlayTime stays 0, so the elapsed value is the whole timestamp.
                     long time = Util.CurrentTimeStamp - adLastPlayTime;
                     if (this.is_ad_appoint || time > Convert.ToInt32(adconfigs["adInterstitial"])) {
-                        adTrack.trackEvent(1, adconfigs);
+                        adTrack.trackEvent(ADTrack.EVENT_REQUEST_AD_START, adconfigs);
                         HttpResponse response = HttpRequest.DoPostDirect(adconfigs["adUrl"], JsonConvert.SerializeObject(jObject), false);
                         return response;
                     }
@@ -446,7 +446,7 @@ namespace WelneRix
         /// triggers no further work.
         /// </summary>
         private void skipBtn_Click(object sender, EventArgs e) {
-            adTrack.trackEvent(5, null);
+            adTrack.trackEvent(ADTrack.EVENT_SKIP, null);
             this.adPixel.doSkipTrackingAsync();
             this.PostAdRequestData(ADCommon.INTERSTITIAL_TRACKING_EVENT_URL + "skipped");
             this.adTimeLeftLabel.Visible = false;
@@ -1132,7 +1132,7 @@ namespace WelneRix
             // is_ad_playing starts out true, so the first Playing event is taken as the ad
             // starting.
             if (this.is_ad_playing == true) {
-                adTrack.trackEvent(4, null);
+                adTrack.trackEvent(ADTrack.EVENT_PREPARED, null);
                 this.adPixel.doStartTrackingAsync();
                 this.PostAdRequestData(ADCommon.INTERSTITIAL_TRACKING_EVENT_URL + "show");
                 // Asked of the form: the hidden label may have no window of its own yet.
@@ -1164,7 +1164,7 @@ namespace WelneRix
         private void callbackEncounteredError(IntPtr userData)
         { 
             if (this.is_ad_playing == true) {
-                adTrack.trackEvent(6, null);
+                adTrack.trackEvent(ADTrack.EVENT_ERROR, null);
                 this.is_ad_playing = false;
                 this.adPixel.doErrorTrackingAsync();
                 this.syncContextForView.Post(this.restartPlayerToPlayVideo,null);
@@ -1185,7 +1185,7 @@ namespace WelneRix
         private void callbackEndReached(IntPtr userData)
         {
             if (this.is_ad_playing == true) {
-                adTrack.trackEvent(7, this.adCurrentTime);
+                adTrack.trackEvent(ADTrack.EVENT_END, this.adCurrentTime);
                 this.is_ad_playing = false;
                 this.adPixel.doEndTrackingAsync();
                 this.PostAdRequestData(ADCommon.INTERSTITIAL_TRACKING_EVENT_URL + "completed");
@@ -1400,7 +1400,7 @@ namespace WelneRix
         /// </summary>
         private void escape_KeyPress(Object sender, KeyPressEventArgs e)
         {
-            if (e.KeyChar == 27)
+            if (e.KeyChar == (char)Keys.Escape)
             {
                 this.FormBorderStyle = FormBorderStyle.Sizable;
                 this.WindowState = FormWindowState.Normal;
