@@ -126,14 +126,14 @@ namespace WelneRix
 			elleria.loadSiteConfiguration();
 
 			//get menu
-			HttpRequest.DoGetAsync("http://menu.example/api/mac/menu.json", getMenuFromSever);
+			HttpRequest.DoGetAsync("http://menu.example/api/mac/menu.json", getMenuFromServer);
 		}
 
 		void MainForm_Shown(object sender, EventArgs e)
 		{
 		}
 
-		private void getMenuFromSever(HttpResponse response)
+		private void getMenuFromServer(HttpResponse response)
 		{
 			try
 			{
@@ -426,7 +426,7 @@ namespace WelneRix
 			return false;
 		}
 
-		public bool OnBeforeBrowse(IWebBrowser browser, IRequest request, NavigationType naigationvType, bool isRedirect)
+		public bool OnBeforeBrowse(IWebBrowser browser, IRequest request, NavigationType navigationType, bool isRedirect)
 		{
 			string url = request.Url.Trim();
 

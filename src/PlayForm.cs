@@ -190,7 +190,7 @@ namespace WelneRix
             this.offset = offset;
             this.currentPlayingSourceType = source_type;
             this.syncContextForView = SynchronizationContext.Current;
-            this.initPlayFormComponets();
+            this.initPlayFormComponents();
             this.initVlcPlayer();
             this.loadResourcesAsync();
         }
@@ -902,7 +902,7 @@ namespace WelneRix
             this.setCurrentSourceBackColor(null);
             this.syncContextForView.Post(this.setConnectInfo, null);
             this.vlc_player_.Stop();
-            this.initPlayFormComponets();
+            this.initPlayFormComponents();
             // The overall offset is taken before the new source plays, so playMp4Url resumes at
             // the same point.
             this.offset = this.calculateCurrentOffset();
@@ -1038,7 +1038,7 @@ namespace WelneRix
             this.connectUrl.Visible = false;
         }
 
-        private void initPlayFormComponets() {
+        private void initPlayFormComponents() {
             this.loading.Visible = true;
             this.loading.Start();
             this.connectTitle.Visible = true;
@@ -1227,7 +1227,7 @@ namespace WelneRix
             this.PlayerStop();
             this.initVlcPlayer();
             this.offset = 0;
-            this.initPlayFormComponets();
+            this.initPlayFormComponents();
             this.PlayVideo();
         }
 
@@ -1413,9 +1413,9 @@ namespace WelneRix
         /// </summary>
         private string GetTimeString(int val)
         {
-            int fz = val / 60;
-            int mz = val % 60;
-            return string.Format("{0:00}:{1:00}", fz, mz);
+            int minutes = val / 60;
+            int seconds = val % 60;
+            return string.Format("{0:00}:{1:00}", minutes, seconds);
         }
 
         private void startBtn_Click(object sender, EventArgs e)
@@ -1455,7 +1455,7 @@ namespace WelneRix
                         this.Text = this.video.title + "-" + this.video.subtitle;
                         this.episodesList.SelectedIndex = this.video.episode_id;
                         vlc_player_.Stop();
-                        this.initPlayFormComponets();
+                        this.initPlayFormComponents();
                         this.offset = 0;
                         this.PlayVideo();
                     }
@@ -1488,7 +1488,7 @@ namespace WelneRix
                         this.Text = this.video.title + "-" + this.video.subtitle;
                         this.episodesList.SelectedIndex = this.video.episode_id;
                         vlc_player_.Stop();
-                        this.initPlayFormComponets();
+                        this.initPlayFormComponents();
                         this.offset = 0;
                         this.PlayVideo();
                     }
@@ -1552,7 +1552,7 @@ namespace WelneRix
             }
             this.video.episode_id = this.episodesList.SelectedIndex;
             this.vlc_player_.Stop();
-            this.initPlayFormComponets();
+            this.initPlayFormComponents();
             this.Text = this.video.title + "-" + this.video.subtitle;
             this.offset = 0;
             this.PlayVideo();
@@ -1580,7 +1580,7 @@ namespace WelneRix
             Config.SetValue(Config.CLARITY_KEY,this.clarity.ToString());
             this.offset = this.calculateCurrentOffset();
             this.vlc_player_.Stop();
-            this.initPlayFormComponets();
+            this.initPlayFormComponents();
             if (this.mp4ScriptXmlDocument == null) {
                 this.PlayVideo();
                 return;

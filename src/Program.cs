@@ -10,7 +10,7 @@ namespace WelneRix
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            models.Client.SetDevideoInfo();
+            models.Client.SetDeviceInfo();
             Application.Run(new MainForm());
         }
     }

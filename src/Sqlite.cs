@@ -22,12 +22,12 @@ namespace WelneRix
 
         public static void init()
         {
-            string upgrade_1_path = Path.Combine(Util.ApplicationDataPath, "fenverel.db");
-            db = new SQLiteConnection("Data Source ="+ upgrade_1_path);
+            string database_path = Path.Combine(Util.ApplicationDataPath, "fenverel.db");
+            db = new SQLiteConnection("Data Source ="+ database_path);
             // A missing database file or no stored version counts as version 0, so a fresh install
             // runs every upgrade from the first one.
             int database_version = 0;
-            if(File.Exists(upgrade_1_path)){
+            if(File.Exists(database_path)){
                 string ret = models.Config.GetValue(models.Config.UPGRADE_DB_VERSION_KEY);
                 if(ret != null){
                     database_version = Convert.ToInt32(ret);
@@ -184,12 +184,12 @@ namespace WelneRix
                 {
                     db.Close();
                 }
-                DataRow insta = null;
+                DataRow row = null;
                 if (ds.Tables["FenveRel_Table"].Rows.Count > 0)
                 {
-                    insta = ds.Tables["FenveRel_Table"].Rows[0];
+                    row = ds.Tables["FenveRel_Table"].Rows[0];
                 }
-                return insta;
+                return row;
             }
         }
 

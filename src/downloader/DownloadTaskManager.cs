@@ -158,8 +158,8 @@ namespace WelneRix.downloader
 
         public long GetFreeSpace()
         {
-            var drivErs = DriveInfo.GetDrives();
-            foreach (var driveInfo in drivErs)
+            var drives = DriveInfo.GetDrives();
+            foreach (var driveInfo in drives)
             {
                 // Matches on a prefix of the root path, so a relative path or a UNC root finds no
                 // drive and returns 0.

@@ -21,7 +21,7 @@ namespace WelneRix.models
 		public static string Client_Device;
 		public static string Client_Brand;
 		public static string Client_Local;
-		public static void SetDevideoInfo()
+		public static void SetDeviceInfo()
 		{
 			Client.Client_Uid = Client.getUid();
 			Client.Client_Version = Client.getVersion();
@@ -35,10 +35,8 @@ namespace WelneRix.models
 		}
 		public static string getResolution()
 		{
-			string text = null;
-			Rectangle bounds = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
-			text = bounds.Width + "," + Screen.PrimaryScreen.Bounds.Height;
-			return text;
+			Rectangle bounds = Screen.PrimaryScreen.Bounds;
+			return bounds.Width + "," + bounds.Height;
 		}
 		public static string getSource()
 		{
@@ -47,31 +45,24 @@ namespace WelneRix.models
 		}
 		public static string getUid()
 		{
-			string text = "";
+			string macAddress = "";
 			try
 			{
 				ManagementClass managementClass = new ManagementClass("Win32_NetworkAdapterConfiguration");
-				ManagementObjectCollection instances = managementClass.GetInstances();
-				using (ManagementObjectCollection.ManagementObjectEnumerator enumerator = instances.GetEnumerator())
+				foreach (ManagementObject managementObject in managementClass.GetInstances())
 				{
-					while (enumerator.MoveNext())
+					if ((bool)managementObject["IPEnabled"])
 					{
-						ManagementObject managementObject = (ManagementObject)enumerator.Current;
-						if ((bool)managementObject["IPEnabled"])
-						{
-							text = text + managementObject["MacAddress"].ToString() + " ";
-							break;
-						}
+						macAddress = macAddress + managementObject["MacAddress"].ToString() + " ";
+						break;
 					}
 				}
-				instances = null;
-				managementClass = null;
 			}
 			catch (Exception)
 			{
-				text = "abcd-0123-efgh-4567";
+				macAddress = "abcd-0123-efgh-4567";
 			}
-			return Client.Md5ForString(text.Trim());
+			return Client.Md5ForString(macAddress.Trim());
 		}
 		public static string getVersion()
 		{
@@ -79,16 +70,15 @@ namespace WelneRix.models
 		}
 		private static string Md5ForString(string str)
 		{
-			string text = str;
-			string text2 = "";
-			MD5 mD = MD5.Create();
-			byte[] array = mD.ComputeHash(Encoding.UTF8.GetBytes(text));
-			for (int i = 0; i < array.Length; i++)
+			string hash = "";
+			MD5 md5 = MD5.Create();
+			byte[] bytes = md5.ComputeHash(Encoding.UTF8.GetBytes(str));
+			for (int i = 0; i < bytes.Length; i++)
 			{
-				byte b = array[i];
-				text2 += b.ToString("X");
+				byte b = bytes[i];
+				hash += b.ToString("X");
 			}
-			return text2;
+			return hash;
 		}
 	}
 }

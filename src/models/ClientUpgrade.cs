@@ -35,16 +35,16 @@ namespace WelneRix.models
 			if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.OK)
 			{
 				JObject jObject = (JObject)JsonConvert.DeserializeObject(httpResponse.Content);
-				string text = Convert.ToString(jObject["version"]);
+				string version = Convert.ToString(jObject["version"]);
 				if (jObject["trackad"] != null && Convert.ToString(jObject["trackad"]) == "yes")
 				{
 					ADTrack.uploadTrackStatus = true;
 				}
-				if (string.IsNullOrEmpty(text))
+				if (string.IsNullOrEmpty(version))
 				{
 					return;
 				}
-				if (CompareVersions(text, Client.Client_Version) > 0)
+				if (CompareVersions(version, Client.Client_Version) > 0)
 				{
 					this.checkUpgradeDelegate(jObject);
 				}

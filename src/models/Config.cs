@@ -27,18 +27,18 @@ namespace WelneRix.models
 		}
 		public static void SetValue(string key, string value)
 		{
-			string text = string.Format("select * from config where key='{0}'", Escape(key));
-			Sqlite.ExecuteBySql(text);
-			DataRow row = Sqlite.FindBySql(text);
+			string sql = string.Format("select * from config where key='{0}'", Escape(key));
+			Sqlite.ExecuteBySql(sql);
+			DataRow row = Sqlite.FindBySql(sql);
 			if (row == null)
 			{
-				text = string.Format("insert into config (key,value) values ('{0}','{1}')", Escape(key), Escape(value));
+				sql = string.Format("insert into config (key,value) values ('{0}','{1}')", Escape(key), Escape(value));
 			}
 			else
 			{
-				text = string.Format("update config set value='{0}' where key='{1}'", Escape(value), Escape(key));
+				sql = string.Format("update config set value='{0}' where key='{1}'", Escape(value), Escape(key));
 			}
-			Sqlite.ExecuteBySql(text);
+			Sqlite.ExecuteBySql(sql);
 		}
 		public static string GetValue(string key)
 		{

@@ -9,7 +9,7 @@ namespace WelneRix.models
 {
     class Upgrade
     {
-        private int lastest_version = 0;
+        private int latest_version = 0;
         private int current_version = Config.WEB_VERSION_DEFAULT;   // 当前应程序打包的版本号
         private string source_path;
         private string target_path;   // 存放升级文件的目录，升级成功之后会复制到source_path里到，
@@ -64,15 +64,15 @@ namespace WelneRix.models
 
             if (response != null && response.StatusCode == HttpStatusCode.OK)
             {
-                lastest_version = Convert.ToInt32(response.Content);
-                if (lastest_version > current_version) {
+                latest_version = Convert.ToInt32(response.Content);
+                if (latest_version > current_version) {
                     //复制原目录到临时目录
                     Util.CopyFiles(source_path, target_path);
                 }
                 else {
                     return;
                 }
-                for (int i = current_version + 1; i <= lastest_version; i++)
+                for (int i = current_version + 1; i <= latest_version; i++)
                 {
                     //如果其中一个升级版出错了就返回不再继续执行
                     if (!this.isUpgradeSuccess) {
@@ -177,9 +177,9 @@ namespace WelneRix.models
                 {
                     Directory.Delete(source_path, true);
                     Directory.Move(target_path, source_path); //改名
-                    if (lastest_version > 0)
+                    if (latest_version > 0)
                     {
-                        Config.SetValue(Config.WEB_VERSION_KEY, Convert.ToString(lastest_version));
+                        Config.SetValue(Config.WEB_VERSION_KEY, Convert.ToString(latest_version));
                     }
                 }
                 catch (Exception e) { }
