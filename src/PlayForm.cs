@@ -664,9 +664,9 @@ namespace WelneRix
         private void ResolveMp4ScriptItem(object itemNodeElement) {
             try {
                 XmlNode itemNode = (XmlNode)itemNodeElement;
-                String type = (String)itemNode.Attributes["type"].Value;
-                String name = (String)itemNode.Attributes["name"].Value;
-                String webAddress = (String)itemNode.Attributes["web_address"].Value;
+                String type = itemNode.Attributes["type"].Value;
+                String name = itemNode.Attributes["name"].Value;
+                String webAddress = itemNode.Attributes["web_address"].Value;
                 this.currentPlayingSourceType = type;
                 this.currentPlayingSourceName = name;
                 this.currentPlayingSourceUrl = webAddress;
@@ -1288,11 +1288,11 @@ namespace WelneRix
         {
             if (this.video_duration > 0){
                 this.currentTimeLabel.Text = GetTimeString(this.current_time);
-                int slideBtnWidthHalf = Convert.ToInt32(this.slideBtn.Size.Width / 2);
+                int slideBtnWidthHalf = this.slideBtn.Size.Width / 2;
                 decimal currentProgress = Convert.ToDecimal(this.current_time) / Convert.ToDecimal(this.video_duration);
                 currentProgress = decimal.Round(currentProgress,4);
                 int newWidth = (int)Math.Round(this.backgroundBar.Width * currentProgress);
-                int slideBtnXZero = this.backgroundBar.Location.X - Convert.ToInt32(this.slideBtn.Size.Width / 2);
+                int slideBtnXZero = this.backgroundBar.Location.X - this.slideBtn.Size.Width / 2;
                 int moveWidth = newWidth - (this.slideBtn.Location.X - slideBtnXZero);
                 this.slideBtn.Location = new Point(this.slideBtn.Location.X + moveWidth,this.slideBtn.Location.Y); 
                 this.progressBar.Width = this.slideBtn.Location.X + slideBtnWidthHalf - this.backgroundBar.Location.X;
@@ -1838,7 +1838,7 @@ namespace WelneRix
         /// </summary>
         private void playBar_MouseMove(object sender,MouseEventArgs e)
         {
-            int slideBtnWidthHalf = Convert.ToInt32(this.slideBtn.Size.Width / 2);
+            int slideBtnWidthHalf = this.slideBtn.Size.Width / 2;
             int left = this.slideBtn.Location.X + e.X - slideBtnWidthHalf;
             if (left < this.backgroundBar.Location.X - slideBtnWidthHalf) {
                 left = this.backgroundBar.Location.X - slideBtnWidthHalf;
@@ -1862,7 +1862,7 @@ namespace WelneRix
                 return;
             }
 
-            int slideBtnWidthHalf = Convert.ToInt32(this.slideBtn.Size.Width / 2);
+            int slideBtnWidthHalf = this.slideBtn.Size.Width / 2;
             
             decimal currentProgress = new decimal(0);
             if (this.video_duration > 0) {
@@ -1883,7 +1883,7 @@ namespace WelneRix
         /// </summary>
         private void slideClickPanel_MouseClick(object sender, MouseEventArgs e)
         {   
-            int slideBtnWidthHalf = Convert.ToInt32(this.slideBtn.Size.Width / 2);
+            int slideBtnWidthHalf = this.slideBtn.Size.Width / 2;
             int left = this.backgroundBar.Location.X + e.X - slideBtnWidthHalf;
             if (left < this.backgroundBar.Location.X - slideBtnWidthHalf) {
                 left = this.backgroundBar.Location.X - slideBtnWidthHalf;

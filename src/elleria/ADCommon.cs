@@ -85,11 +85,10 @@ namespace WelneRix.elleria
                         Dictionary<string, int> ads_weight = new Dictionary<string, int>();
                         Dictionary<string, JObject> vendors = new Dictionary<string, JObject>();
 
-                        JObject objItem = new JObject();
                         int ads_length = configuration["vendors"][type].Count();
                         for (int i = 0; i < ads_length; i++)
                         {
-                            objItem = (JObject)configuration["vendors"][type][i];
+                            JObject objItem = (JObject)configuration["vendors"][type][i];
                             string vendor = Convert.ToString(objItem["vendor"]);
                             int weight = Convert.ToInt32(objItem["weight"]);
 
@@ -163,9 +162,9 @@ namespace WelneRix.elleria
             string vendor = Convert.ToString(ad["vendor"]);
             string key = Convert.ToString(ad["key"]);
             string[] keys = key.Split(',');
-            string skipTime = Convert.ToString(keys[0]).Trim();
-            string playType = Convert.ToString(keys[1]).Trim();
-            string adUrl = Convert.ToString(keys[2]).Trim();
+            string skipTime = keys[0].Trim();
+            string playType = keys[1].Trim();
+            string adUrl = keys[2].Trim();
             ad_dictionary.Add("skipTime", skipTime);
             ad_dictionary.Add("playType", playType);
             ad_dictionary.Add("adUrl", adUrl);
@@ -194,15 +193,15 @@ namespace WelneRix.elleria
                     JObject objVendor = (JObject)configuration["vendors"]["interstitial"][0];
                     // Serialising the token and trimming quotes gives its plain text, whether the
                     // JSON value is a string or a number.
-                    string v = Convert.ToString(objVendor["vendor"].ToString(Newtonsoft.Json.Formatting.None).Trim('\"'));
-                    string key = Convert.ToString(objVendor["key"].ToString(Newtonsoft.Json.Formatting.None).Trim('\"'));
+                    string v = objVendor["vendor"].ToString(Newtonsoft.Json.Formatting.None).Trim('\"');
+                    string key = objVendor["key"].ToString(Newtonsoft.Json.Formatting.None).Trim('\"');
 
                     if (v == vendor && vendor == "pixelmedia-pre")
                     {
                         string[] keys = key.Split(',');
-                        string skipTime = Convert.ToString(keys[0]).Trim();
-                        string playType = Convert.ToString(keys[1]).Trim();
-                        string adUrl = Convert.ToString(keys[2]).Trim();
+                        string skipTime = keys[0].Trim();
+                        string playType = keys[1].Trim();
+                        string adUrl = keys[2].Trim();
                         string interstitial = "0";
                         if (configuration["intervals"] != null && configuration["intervals"]["interstitial"] != null)
                         {

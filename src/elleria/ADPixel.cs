@@ -155,9 +155,9 @@ namespace WelneRix.elleria
         /// </summary>
         public void doPlayingTrackingAsync(int current_time, int duration)
         {
-            int first_quartile = Convert.ToInt32(duration / 4);
-            int midpoint = Convert.ToInt32(duration / 2);
-            int third_quartile = Convert.ToInt32(duration * 3 / 4);
+            int first_quartile = duration / 4;
+            int midpoint = duration / 2;
+            int third_quartile = duration * 3 / 4;
 
             if (current_time == first_quartile)
             {

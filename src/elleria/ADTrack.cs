@@ -62,10 +62,9 @@ namespace WelneRix.elleria
                         break;
                     case EVENT_REQUEST_AD_END:
                         ad_request_status = 1;
-                        ADPixel pAd = new ADPixel();
                         // Any other data type throws an invalid cast, which the catch below
                         // swallows, so the event is quietly ignored.
-                        pAd = (ADPixel)data;
+                        ADPixel pAd = (ADPixel)data;
                         if (pAd.adId != null)
                         {
                             ad_id = pAd.adId;

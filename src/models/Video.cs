@@ -29,7 +29,7 @@ namespace WelneRix.models
 
                     foreach(JObject episode in episodes)
                     {
-                        if (Convert.ToInt32(episode_id) == Convert.ToInt32(episode["id"]))
+                        if (episode_id == Convert.ToInt32(episode["id"]))
                         {
                             return Convert.ToString(episode["title"]);
                         }
@@ -62,7 +62,7 @@ namespace WelneRix.models
 
             foreach (JObject episode in episodes)
             {
-                if (Convert.ToInt32(episode_id) == Convert.ToInt32(episode["id"]))
+                if (episode_id == Convert.ToInt32(episode["id"]))
                 {
                     return Convert.ToString(episode["title"]);
                 }
