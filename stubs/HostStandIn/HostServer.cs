@@ -196,7 +196,10 @@ namespace HostStandIn
             }
         }
 
-        private static string ReadLine(Stream stream)
+        /// <summary>
+        /// One header line without its line end; null at the end of the stream.
+        /// </summary>
+        public static string ReadLine(Stream stream)
         {
             StringBuilder line = new StringBuilder();
             int b;

@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using HostStandIn;
 using WelneRix.downloader;
 using Xunit;
 
@@ -146,7 +147,7 @@ function segmentUrl(i) return ""http://media.example/hd"" .. i .. "".ts"" end
                     {
                         NetworkStream stream = client.GetStream();
                         StringBuilder head = new StringBuilder();
-                        for (string line = ReadLine(stream); line.Length > 0; line = ReadLine(stream))
+                        for (string line = HostServer.ReadLine(stream); !string.IsNullOrEmpty(line); line = HostServer.ReadLine(stream))
                         {
                             if (!line.StartsWith("Range:", StringComparison.OrdinalIgnoreCase))
                                 head.Append(line).Append("\r\n");
@@ -158,17 +159,6 @@ function segmentUrl(i) return ""http://media.example/hd"" .. i .. "".ts"" end
                 }
             }) { IsBackground = true }.Start();
             return listener;
-        }
-
-        private static string ReadLine(Stream stream)
-        {
-            StringBuilder line = new StringBuilder();
-            for (int b = stream.ReadByte(); b >= 0 && b != '\n'; b = stream.ReadByte())
-            {
-                if (b != '\r')
-                    line.Append((char)b);
-            }
-            return line.ToString();
         }
 
         [Fact]
