@@ -189,6 +189,8 @@ namespace WelneRix
             this.video.type = type;
             this.offset = offset;
             this.currentPlayingSourceType = source_type;
+            this.is_ad_playing = true;
+            this.bottomPanel.Visible = false;
             this.syncContextForView = SynchronizationContext.Current;
             this.initPlayFormComponents();
             this.initVlcPlayer();
@@ -1129,8 +1131,8 @@ namespace WelneRix
             this.video_duration = (int)vlc_player_.VideoTime();
             this.syncContextForView.Post(this.VideoStartPlay,null);
             this.syncContextForView.Post(this.SetSegmentLabel,null);
-            // is_ad_playing starts out true, so the first Playing event is taken as the ad
-            // starting.
+            // InitPlayForm sets is_ad_playing, so the first Playing event of each play is taken
+            // as the ad starting.
             if (this.is_ad_playing == true) {
                 adTrack.trackEvent(ADTrack.EVENT_PREPARED, null);
                 this.adPixel.doStartTrackingAsync();

@@ -8,6 +8,7 @@ using CefSharp.WinForms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WelneRix.downloader;
+using WelneRix.models;
 using Xunit;
 
 namespace WelneRix.Tests
@@ -54,7 +55,7 @@ namespace WelneRix.Tests
         }
 
         [Fact]
-        public void PlayOpensThePlayerWhichPlaysEverySegmentAndSavesTheHistoryOnClose()
+        public void PlayOpensThePlayerWhichPlaysEverySegmentThenAnotherVideoAfterItsAdAndSavesTheHistoryOnClose()
         {
             Serve("http://api.videoservice.example/api/videos/3.json", "{\"title\":\"短片\",\"image\":\"http://img.example/3.png\",\"episodes_count\":1}");
             Serve("http://api.videoservice.example/api/tvs/mp4script/3",
@@ -73,12 +74,31 @@ namespace WelneRix.Tests
             Assert.Equal("短片-第1集", player.Text);
             Assert.DoesNotContain("other.wav", HostLog);
 
+            // Another play while the player is open, with an ad due: the ad runs as an ad, then
+            // the video asked for plays in the same player.
+            Config.SetValue(Config.AD_CONFIGURATION_KEY, "{\"intervals\":{\"interstitial\":600},\"vendors\":{\"interstitial\":[{\"vendor\":\"pixelmedia-pre\",\"weight\":1,\"key\":\"1,false,http://ads.example/vast\"}]}}");
+            SetStatic(typeof(elleria.ADCommon), "configuration", null);
+            Serve("http://ads.example/vast", "<VAST><Ad id=\"ad-2\"><InLine><Impression>http://ads.example/imp</Impression><Creatives><Creative><Linear>" +
+                "<MediaFiles><MediaFile type=\"video/mp4\" delivery=\"progressive\" width=\"1\" height=\"1\">http://media.example/ad.wav</MediaFile></MediaFiles></Linear></Creative></Creatives></InLine></Ad></VAST>");
+            Serve("http://media.example/ad.wav", Wav(1));
+            Serve("http://api.videoservice.example/api/videos/4.json", "{\"title\":\"新片\",\"image\":\"http://img.example/4.png\",\"episodes_count\":1}");
+            Serve("http://api.videoservice.example/api/tvs/mp4script/4",
+                "<mp4s><mp4 type=\"sohu\" name=\"搜狐\" logo=\"l\" web_address=\"http://sohu.example/4\">" +
+                "function definition(hd) return { {url='http://media.example/c.wav', duration=1} } end</mp4></mp4s>");
+            Serve("http://media.example/c.wav", Wav(1));
+            Assert.True((bool)Send("play", new { video_id = 4, episode_id = 0, offset = 0, type = "tv", source_type = "sohu" }));
+            Assert.Same(player, MainForm.playForm);
+            Assert.True(WaitFor(() => HostLog.Contains("GET http://media.example/c.wav"), 20000), HostLog);
+            Assert.True(WaitFor(() => player.Text == "新片-第1集"));
+            Assert.Contains("GET http://ads.example/imp ", HostLog);
+            Assert.Contains("POST http://ads.example/api/pixel/media/video/completed ", HostLog);
+
             player.Close();
             Assert.Null(MainForm.playForm);
             JArray histories = (JArray)Send("histories", new { });
-            Assert.Equal(3, (int)histories.Single()["video_id"]);
+            Assert.Equal(4, (int)histories.Single()["video_id"]);
             Assert.Equal("sohu", (string)histories[0]["source_type"]);
-            Assert.Equal(new[] { 0 }, Send("watchedEpisodes", new { video_id = 3 }).Select(e => (int)e));
+            Assert.Equal(new[] { 0 }, Send("watchedEpisodes", new { video_id = 4 }).Select(e => (int)e));
         }
 
         [Fact]
